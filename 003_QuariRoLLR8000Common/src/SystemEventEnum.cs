@@ -11,5 +11,9 @@ namespace QuariRo.LLR8000.Common
 		ZZYA,
 		ZZYB,
 		ZZYC,
+		EventSourceStarted,
+		EventSourceStoped,
+		ConnectionRestored,
+		Error,
 	}
 }

@@ -1,12 +1,8 @@
-using QuariRo.Common.Logging.Policy;
-using QuariRo.Common.Utils;
-using QuariRo.LLR8000.Common.Policy;
 using System;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using QuariRo.LLR8000.Common;
-using QuariRo.LLR8000.Common.Event;
 using QuariRo.Common.EventSources;
 using QuariRo.Common.EventSources.Configurations.TransportProtocol;
 using QuariRo.Common.EvMan;

@@ -1,4 +1,3 @@
-using QuariRo.Neman.Common.Hardware;
 
 namespace QuariRo.Neman.Network
 {

@@ -321,9 +321,10 @@ namespace QuariRo.CML.Network
             try
             {
                 // поиск устройства по ip-адресу, на который будем высылать данные
+                // (по значению: Socket.RemoteEndPoint отдаёт новый объект при каждом вызове)
                 foreach (CMLDevice dev in m_devices)
                 {
-                    if (!dev.Sock.Connected || dev.Sock.RemoteEndPoint != ep)
+                    if (!dev.Sock.Connected || !Equals(dev.Sock.RemoteEndPoint, ep))
                         continue;
                     try
                     {

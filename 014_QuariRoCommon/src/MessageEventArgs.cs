@@ -11,7 +11,11 @@ namespace QuariRo.Common
   {
     Info,
     Warning,
-    Error
+    Error,
+
+    General = Info,
+    Ok = Info,
+    Exception = Error
   }
 
   public class MessageEventArgs : EventArgs

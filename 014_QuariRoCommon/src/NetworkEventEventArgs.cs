@@ -19,7 +19,31 @@ namespace QuariRo.Common
     SocketError,
     AcceptError,
     NonceReceivedFromServer,
-    NonceSentToServer
+    NonceSentToServer,
+
+    // Names the servers raise and the services handle; each is one of the events above.
+    ServerStarted = ServerStart,
+    Started = ServerStart,
+    ServerStopped = ServerStop,
+    Stoped = ServerStop,
+    ClientConnected = Connected,
+    ConnectedToDevice = Connected,
+    ClientDisconnected = Disconnected,
+    DeviceDisconnected = Disconnected,
+    Closed = Disconnected,
+    DataReceived = ReceivedData,
+    DataRecieved = ReceivedData,
+    Received = ReceivedData,
+    MessageReceived = ReceivedData,
+    DataSent = DataSentToServer,
+    DataRecievedFromServer = DataReceivedFromServer,
+    DisonnectedFromServer = DisconnectedFromServer,
+    NetworkError = SocketError,
+    Error = SocketError,
+    CommandSendingError = SocketError,
+    DeviceConnectionError = SocketError,
+    ServerListenError = AcceptError,
+    Exception = AcceptError
   };
 
   public delegate void NetworkEventEventHandler(object sender, NetworkEventEventArgs e);

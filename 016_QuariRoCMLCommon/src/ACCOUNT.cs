@@ -247,7 +247,7 @@ namespace QuariRo.CML.Common
                     
                     while (i < startIndex + length)
                     {
-                        data = CMLByteProcessor.ExtractBytes(input, i, out totalLength);
+                        data = CMLByteProcessor.ExtractBytes(input, i, ref totalLength);
 
                         
                         switch (input[i])
@@ -435,11 +435,11 @@ namespace QuariRo.CML.Common
 
             // The body length is inserted before the packet type, so it covers only the items.
             resultArray.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(resultArray.Count));
-            resultArray.Insert(0, (byte)CMLEvents.ACCOUNT);
+            resultArray.Insert(0, (byte)CMLEventTag.ACCOUNT);
 
             List<byte> resultList_withStuffing = new List<byte>();
             resultList_withStuffing.AddRange(ByteStaffing.ProcessForSending(resultArray.ToArray()));
-            resultList_withStuffing.Add((byte)CML.END_BYTE);
+            resultList_withStuffing.Add(ByteStaffing.END);
 
             return resultList_withStuffing.ToArray(); 
         }

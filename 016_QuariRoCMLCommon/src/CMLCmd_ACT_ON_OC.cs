@@ -56,6 +56,15 @@ namespace QuariRo.CML.Common
         }
 
         /// <summary>
+        /// Output command as the queue gives it: the pulse interval is the on time, no off time
+        /// and no token.
+        /// </summary>
+        public CMLCmd_ACT_ON_OC(uint eventNumber, byte relayNumber, byte actionType, uint pulseInterval)
+            : this(eventNumber, relayNumber, actionType, pulseInterval, 0, 0)
+        {
+        }
+
+        /// <summary>
         /// Конструктор для ответа с кодом результата выполнения команды
         /// </summary>
         /// <param name="eventNumber"></param>
@@ -75,7 +84,7 @@ namespace QuariRo.CML.Common
 
         public CMLCommand CommandTag => CMLCommand.ACT_ON_OC;
         public CMLCommandType CommandType => CMLCommandType.Set;
-        public CMLCommandResult CommandResult => CMLCommandResult.OK;
+        public CMLCommandResult CommandResult => (CMLCommandResult)this.ResultCode;
         public bool HasParam => _hasParam;
         public bool HasValue => false;
         public object GetParam()

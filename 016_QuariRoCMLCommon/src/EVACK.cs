@@ -115,10 +115,10 @@ namespace QuariRo.CML.Common
                     {
                         EnsureAvailable(input, i, 1);
                         byte tag = input[i];
-                        if (tag == (byte)CMLEvackTag.EVENT_NUM)
+                        if (tag == (byte)CMLEventItem.EVENT_NUM)
                         {
                             //Множественное  использование eventNum будет проигнорировано
-                            eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, i, out totalLength), 0);
+                            eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, i, ref totalLength), 0);
                         }
                         else
                             throw new EVNACKException(input[i]);
@@ -206,7 +206,7 @@ namespace QuariRo.CML.Common
                                     i = startIndex;
 
                                     EnsureHeader(input, i);
-                                    CMLEvackTag settingLengthTag = (CMLEvackTag)input[i];
+                                    CMLEventItem settingLengthTag = (CMLEventItem)input[i];
 
                                     dataLength = input[i + 1] > 127 ? CMLLengthProcessor.ProcessLengthAfterReceive(new byte[] { input[i + 1], input[i + 2] })
                                                           : input[i + 1];
@@ -269,7 +269,7 @@ namespace QuariRo.CML.Common
             resultArray.AddRange(CMLByteConverter.GetBytes(m_eventNum));
             foreach (byte tempByte in CMLLengthProcessor.ProcessLengthForSending(resultArray.Count))
                 resultArray.Insert(0, tempByte);
-            resultArray.Insert(0, (byte)CMLEvackTag.EVENT_NUM);
+            resultArray.Insert(0, (byte)CMLEventItem.EVENT_NUM);
             switch (m_eventTag)
             {
                 case CMLEventTag.PING:
@@ -289,10 +289,10 @@ namespace QuariRo.CML.Common
                     break;
             }
             resultArray.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(resultArray.Count));
-            resultArray.Insert(0, (byte)CMLEvents.EVACK);
+            resultArray.Insert(0, (byte)CMLEventTag.EVACK);
             List<byte> resultArray_withStaffing = new List<byte>();
             resultArray_withStaffing.AddRange(ByteStaffing.ProcessForSending(resultArray.ToArray()));
-            resultArray_withStaffing.Add((byte)CML.END_BYTE);
+            resultArray_withStaffing.Add(ByteStaffing.END);
             return resultArray_withStaffing.ToArray();
 
 

@@ -45,18 +45,18 @@ namespace QuariRo.CML.Common
             resultArray.AddRange(CMLByteConverter.GetBytes(m_eventNum));
             foreach (byte tempByte in CMLLengthProcessor.ProcessLengthForSending(resultArray.Count))
                 resultArray.Insert(0, tempByte);
-            resultArray.Insert(0, (byte)CMLEvnackTag.EVENT_NUM);
+            resultArray.Insert(0, (byte)CMLEventItem.EVENT_NUM);
 
             // Echoes the tag the receiver could not handle, as raised by EVNACKException in the
             // parsers.
             resultArray.Add(m_unknownTag); 
 
             resultArray.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(resultArray.Count));
-            resultArray.Insert(0, (byte)CMLEvents.EVNACK);
+            resultArray.Insert(0, (byte)CMLEventTag.EVNACK);
 
             List<byte> resultArray_withStaffing = new List<byte>();
                     resultArray_withStaffing.AddRange(ByteStaffing.ProcessForSending(resultArray.ToArray()));
-            resultArray_withStaffing.Add((byte)CML.END_BYTE);
+            resultArray_withStaffing.Add(ByteStaffing.END);
             return resultArray_withStaffing.ToArray(); 
         }
 
@@ -87,7 +87,7 @@ namespace QuariRo.CML.Common
 
                 if(startIndex >= 0 && startIndex < input.Length && input[startIndex] == (byte)0x01 && eventNum == 0)
                 {
-                    eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, startIndex, out currentLength), 0);
+                    eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, startIndex, ref currentLength), 0);
                     // currentLength covers the tag, length and value, so startIndex now points at
                     // the unknown-tag byte.
                     startIndex += currentLength;

@@ -25,8 +25,7 @@ namespace QuariRo.CML.Common
         /// <summary>
         /// Finds the first 0x01 byte as the event-number tag and skips the length after it. A
         /// length byte above 127 means a two-byte length, so the skip is 3 instead of 2. It then
-        /// reads up to four bytes, always leaving out the last input byte, and zero-pads short
-        /// data.
+        /// reads as many bytes as that length gives (at most four), and zero-pads short data.
         /// </summary>
         public static PING FromByteArray(byte[] input, bool bMakeByteStaffing)
         {
@@ -58,7 +57,7 @@ namespace QuariRo.CML.Common
                 if (index >= 0)
                 {
                     byte[] tempArray = new byte[4]; 
-                    for (int i = index; i < input.Length - 1 && i - index < tempArray.Length; i++)
+                    for (int i = index; i < input.Length && i - index < tempArray.Length && i - index < input[index - 1]; i++)
                     {
                         tempArray[i - index] = input[i];                    
                     }
@@ -93,11 +92,11 @@ namespace QuariRo.CML.Common
             // The body length counts the tag, the length bytes and the value, but not the packet
             // type.
             resultArray.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(resultArray.Count));
-            resultArray.Insert(0, (byte)CMLEvents.PING);
+            resultArray.Insert(0, (byte)CMLEventTag.PING);
 
             List<byte> resultArray_withStaffing = new List<byte>();
             resultArray_withStaffing.AddRange(ByteStaffing.ProcessForSending(resultArray.ToArray()));
-            resultArray_withStaffing.Add((byte)CML.END_BYTE);
+            resultArray_withStaffing.Add(ByteStaffing.END);
 
             return resultArray_withStaffing.ToArray();
         }

@@ -66,7 +66,7 @@ namespace QuariRo.WebApi.Controllers
             var id = await _dao.Create(data, objectId: objectId, userName: userName);
             //сформируем адрес для объекта на основе маршрута, по которому пришел запрос и его ID
             //адрес нужен для проставления в заголовок Location у результата
-            var url = Url.Route("DefaultApi", new { url = "ObjCustomers", id });
+            var url = Url.Route("DefaultApi", new { controller = "ObjCustomers", id });
             // "-1" fills the display-number slot, because customers have no number like
             // ObjectNumber and nothing is read back after the create.
             var ret = new EntityCreatedInfo(id, url, "-1");

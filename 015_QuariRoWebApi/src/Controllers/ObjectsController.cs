@@ -66,7 +66,7 @@ namespace QuariRo.WebApi.Controllers
             var url = Url.Route("DefaultApi", new { url = "objects", id = id });
             //Вернем также ObjectNumber объекта, чтобы клиент его мог отобразить для пользователя
             var data2 = await _dao.GetSingle(id, userName);
-            var ret = new EntityCreatedInfo(id, url, data2.ObjectNumber.ToString());
+            var ret = new EntityCreatedInfo(id, url, data2.AccountNumber.ToString());
             return Created(url, ret);
         }
 

@@ -24,7 +24,7 @@ namespace QuariRo.WebApi.DataAccess
 
         protected override IEnumerable<SqlParameter> CreateModifyParameters(String id, String objectId, ExtFieldBaseData data)
         {
-            yield return DbHelper.CreateIdParameterWithValue("@ObjExtFieldGUID", id);
+            yield return DbHelper.CreateIdParameterWithValue("@ObjExtFieldGUID", id, ParameterDirection.InputOutput);
             yield return DbHelper.CreateIdParameterWithValue("@ObjectGUID", objectId, ParameterDirection.Input);
             yield return PrmWithValue("ExtFieldName", SqlDbType.NVarChar, DbHelper.ConvertNull(data?.ExtFieldName), 128);
             yield return PrmWithValue("ExtFieldValue", SqlDbType.NVarChar, DbHelper.ConvertNull(data?.ExtFieldValue), 255);

@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using System.Data;
 using NLog;
 using QuariRo.WebApi.DataAccess;
+using static QuariRo.WebApi.DataAccess.DbHelper;
 
 namespace QuariRo.WebApi.DataAccess
 {

@@ -25,7 +25,7 @@ namespace QuariRo.WebApi.DataAccess
 
         protected override IEnumerable<SqlParameter> CreateModifyParameters(String id, String objectId, SecurityObjectBaseData data)
         {
-            yield return DbHelper.CreateIdParameterWithValue("@ObjectGUID", id);
+            yield return DbHelper.CreateIdParameterWithValue("@ObjectGUID", id, ParameterDirection.InputOutput);
 
             //При обновлении объекта, в базе выполняется поиск объекта не по ObjectGUID, 
             //а по номеру объекта, указанному в переменной @ObjectNumber. 

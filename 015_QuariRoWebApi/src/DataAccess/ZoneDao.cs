@@ -24,7 +24,7 @@ namespace QuariRo.WebApi.DataAccess
 
         protected override IEnumerable<SqlParameter> CreateModifyParameters(String id, String objectId, ZoneBaseData data)
         {
-            yield return DbHelper.CreateIdParameterWithValue("@ObjZoneGUID", id);
+            yield return DbHelper.CreateIdParameterWithValue("@ObjZoneGUID", id, ParameterDirection.InputOutput);
             yield return DbHelper.CreateIdParameterWithValue("@ObjectGUID", objectId, ParameterDirection.Input);
             yield return PrmWithValue("ZoneEquip", SqlDbType.NVarChar, DbHelper.ConvertNull(data?.ZoneEquip), 128);
             yield return PrmWithValue("ZoneDesc", SqlDbType.NVarChar, DbHelper.ConvertNull(data?.ZoneDesc), 255);

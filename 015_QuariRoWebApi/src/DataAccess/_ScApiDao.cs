@@ -63,7 +63,7 @@ namespace QuariRo.WebApi.DataAccess
         /// defaults apply for anything left null or empty.
         /// </summary>
         public virtual async Task<List<T>> GetList(
-            string siteId, string userName, string contractNumber = null, SecurityObjectFilter dataFilter = null,
+            string siteId = null, string userName = null, string contractNumber = null, SecurityObjectFilter dataFilter = null,
             int? startFrom = null, int? pageSize = null)
         {
             var res = new List<T>();
@@ -215,19 +215,19 @@ namespace QuariRo.WebApi.DataAccess
             return prms;
         }
 
-        public virtual async Task<string> Create(TBaseData data, string siteId, string userName)
+        public virtual async Task<string> Create(TBaseData data, string objectId, string userName)
         {
             // id is null on create; the procedure fills the InputOutput id parameter and its value
             // is returned.
-            var prms = CreateAndCheckModifyParameters(null, siteId, data);
+            var prms = CreateAndCheckModifyParameters(null, objectId, data);
             var pId = prms[0];
             await ExecuteModifyProcedure(ModifyType.Create, userName, prms);
             return pId.Value.ToString();
         }
 
-        public async Task<string> Update(string id, string siteId, TBaseData data, string userName)
+        public async Task<string> Update(string id, string objectId, TBaseData data, string userName)
         {
-            var prms = CreateAndCheckModifyParameters(id, siteId, data);
+            var prms = CreateAndCheckModifyParameters(id, objectId, data);
             var pId = prms[0];
             await ExecuteModifyProcedure(ModifyType.Update, userName, prms);
             return pId.Value.ToString();

@@ -1,3 +1,5 @@
+using Newtonsoft.Json;
+
 namespace QuariRo.WebApi.Models
 {
     /// <summary>
@@ -10,7 +12,22 @@ namespace QuariRo.WebApi.Models
             Id = id;
         }
 
+        /// <summary>
+        /// Also gives the new entity's address and its number (ObjectNumber for an object).
+        /// </summary>
+        public EntityCreatedInfo(string id, string url, string number) : this(id)
+        {
+            Url = url;
+            ObjectNumber = number;
+        }
+
         public string Id { get; set; }
+
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public string Url { get; set; }
+
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public string ObjectNumber { get; set; }
     }
 
     /// <summary>
