@@ -10,7 +10,7 @@ CA=/usr/local/share/ca-certificates/quariro-webgate.crt
 [ -f "$DIR/webgate.pfx" ] && [ -f "$CA" ] && cmp -s "$DIR/webgate.crt" "$CA" && exit 0
 mkdir -p "$DIR"
 openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1" \
-  -addext "subjectAltName=IP:127.0.0.1,DNS:localhost" \
+  -addext "subjectAltName=IP:127.0.0.1,DNS:127.0.0.1,DNS:localhost" \
   -keyout "$DIR/webgate.key" -out "$DIR/webgate.crt" 2>/dev/null
 # Mono reads PKCS#12 with the SHA1/3DES forms only (openssl 3 defaults to AES).
 openssl pkcs12 -export -in "$DIR/webgate.crt" -inkey "$DIR/webgate.key" -out "$DIR/webgate.pfx" \
