@@ -331,7 +331,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 // Мы можем быть запущены только на той же станции, где выполняется служба,
                 // поэтому соединение с ней обрабатывается по локальному имени.
-                m_cmlServiceController = new ServiceController { ServiceName = "C.Nord CML Event Source" };
+                m_cmlServiceController = new ServiceController("C.Nord CML Event Source");
                 // ServiceController resolves the service lazily, so a missing service does not
                 // fail here. It surfaces later, when a restart reads Status and reports an error.
                 m_logger.Info("Connected to CML events source service.");
@@ -356,7 +356,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 // Мы можем быть запущены только на той же станции, где выполняется служба,
                 // поэтому соединение с ней обрабатывается по локальному имени.
-                m_jupiterServiceController = new ServiceController { ServiceName = "C.Nord Jupiter Event Source" };
+                m_jupiterServiceController = new ServiceController("C.Nord Jupiter Event Source");
                 // Same lazy lookup as the CML connection: a missing service is only detected on
                 // restart.
                 m_logger.Info("Connected to Jupiter events source service.");
@@ -380,7 +380,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 // Мы можем быть запущены только на той же станции, где выполняется служба,
                 // поэтому соединение с ней обрабатывается по локальному имени.
-                m_nemanServiceController = new ServiceController { ServiceName = "C.Nord Neman Event Source" };
+                m_nemanServiceController = new ServiceController("C.Nord Neman Event Source");
                 // Same lazy lookup as the CML connection: a missing service is only detected on
                 // restart.
                 m_logger.Info("Connected to Neman events source service.");
@@ -404,7 +404,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 // Мы можем быть запущены только на той же станции, где выполняется служба,
                 // поэтому соединение с ней обрабатывается по локальному имени.
-                m_barrierServiceController = new ServiceController { ServiceName = "C.Nord Barrier Event Source" };
+                m_barrierServiceController = new ServiceController("C.Nord Barrier Event Source");
                 // Same lazy lookup as the CML connection: a missing service is only detected on
                 // restart.
                 m_logger.Info("Connected to Barrier events source service.");
@@ -428,7 +428,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 // Мы можем быть запущены только на той же станции, где выполняется служба,
                 // поэтому соединение с ней обрабатывается по локальному имени.
-                m_multiServiceController = new ServiceController { ServiceName = "C.Nord Multi Event Source" };
+                m_multiServiceController = new ServiceController("C.Nord Multi Event Source");
                 // Same lazy lookup as the CML connection: a missing service is only detected on
                 // restart.
                 m_logger.Info("Connected to Multi events source service.");

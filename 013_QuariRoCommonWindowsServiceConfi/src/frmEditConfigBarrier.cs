@@ -331,10 +331,6 @@ namespace QuariRo.Common.WindowsServiceConfig
                 e.Cancel = true;
                 return;
             }
-
-            // Load rebuilds this list, so it is safe to clear it here.
-            m_baudRate.Clear();
-            m_baudRate = null;
         }
     }
 }

@@ -280,9 +280,6 @@ namespace QuariRo.Common.WindowsServiceConfig
                 return;
             }
 
-            m_possibleHosts.Clear();
-            m_possibleHosts = null;
-
         }
 
         protected override void Dispose(bool disposing)

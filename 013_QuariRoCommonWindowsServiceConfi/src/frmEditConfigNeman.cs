@@ -231,8 +231,6 @@ namespace QuariRo.Common.WindowsServiceConfig
                 e.Cancel = true;
                 return;
             }
-            m_possibleHosts.Clear();
-            m_possibleHosts = null;
         }
     }
 }

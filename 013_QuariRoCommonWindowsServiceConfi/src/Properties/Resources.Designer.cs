@@ -66,7 +66,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
 
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Произошла ошибка при сохранении конфигурации источника событий: {0}.
+        ///   Ищет локализованную строку, похожую на Произошла ошибка при сохранении конфигурации источника событий:{0}{1}{0}{2} ({0} перевод строки, {1} конфликт, {2} совет).
         /// </summary>
         internal static string ErrorEventSourceSave {
             get {
@@ -102,7 +102,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
 
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Не удалось остановить и перезапустить службу обработки событий по подсистеме {0}: {1}.
+        ///   Ищет локализованную строку, похожую на Не удалось остановить и перезапустить службу обработки событий по подсистеме {0}.
         /// </summary>
         internal static string ErrorServiceNotRestartedTemplate {
             get {
@@ -156,7 +156,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Удалён источник событий типа {0}, IP {1}, порт {2}.
+        ///   Ищет локализованную строку, похожую на Удалён источник событий типа {0}.
         /// </summary>
         internal static string LogEventSourceDeleted {
             get {
@@ -192,7 +192,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Для сохранения конфигурации необходимо перезапустить соответствующий источник событий типа {0}. Выполнить это сейчас?.
+        ///   Ищет локализованную строку, похожую на Для сохранения конфигурации необходимо изменить сетевые настройки источника событий.
         /// </summary>
         internal static string MessageChangeEventSourceConfig {
             get {
@@ -210,7 +210,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Вы уверены, что хотите окончательно удалить источник событий {0}, IP {1}, порт {2}?.
+        ///   Ищет локализованную строку, похожую на Вы уверены, что хотите окончательно удалить источник событий {0}?.
         /// </summary>
         internal static string QuestionEventSourceDelete {
             get {
@@ -219,7 +219,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Вы уверены, что хотите окончательно отключить источник событий {0}, IP {1}, порт {2}?.
+        ///   Ищет локализованную строку, похожую на Вы уверены, что хотите окончательно отключить источник событий {0}?.
         /// </summary>
         internal static string QuestionEventSourceDisable {
             get {
@@ -228,7 +228,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на Вы уверены, что хотите окончательно включить источник событий {0}, IP {1}, порт {2}?.
+        ///   Ищет локализованную строку, похожую на Вы уверены, что хотите окончательно включить источник событий {0}?.
         /// </summary>
         internal static string QuestionEventSourceEnable {
             get {
@@ -237,7 +237,7 @@ namespace QuariRo.Common.WindowsServiceConfig.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку предупреждения о сетевом конфликте источника событий.
+        ///   Ищет локализованную строку, похожую на Источник событий {0} ({1}:{2}) использует тот же сетевой порт, что и:{3}.
         /// </summary>
         internal static string WarnEventSourceNetworkConflict {
             get {

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using QuariRo.CML.Common;
+using QuariRo.CML.Network;
+using QuariRo.CML.Network.Cryptography;
+using QuariRo.Common;
+using QuariRo.Common.EventSources;
+using Xunit;
+
+namespace QuariRo.Tests.Cml
+{
+	/// <summary>
+	/// CML messages (016) through the RC4 link (012), with the frames of shared/notes/services.md §2.4.
+	/// </summary>
+	public class CmlCodecTests
+	{
+		private static byte[] Bytes(string hex)
+		{
+			return hex.Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray();
+		}
+
+		/// <summary>
+		/// The frame as the service hands it to a decoder: unstuffed, without the closing FD.
+		/// </summary>
+		private static byte[] Body(byte[] frame)
+		{
+			Assert.Equal(ByteStaffing.END, frame.Last());
+			return ByteStaffing.ProcessAfterReceive(frame.Take(frame.Length - 1).ToArray());
+		}
+
+		private static CMLCryptoRC4[] Link()
+		{
+			var key = Enumerable.Range(1, 20).Select(i => (byte)(i * 7)).ToArray();
+			var ends = new[] { new CMLCryptoRC4(), new CMLCryptoRC4() };
+			ends[0].Init(key);
+			ends[1].Init(key);
+			return ends;
+		}
+
+		[Fact]
+		public void Account_LoginAndReply_CrossTheRc4LinkBothWays()
+		{
+			var up = Link();
+			var down = Link();
+			var idc = Enumerable.Range(0, 12).Select(i => (byte)(0xF0 + i)).ToArray();
+			var login = new ACCOUNT(1001, 0, 0, 65541, 3, 256, idc).ToByteArray();
+
+			var sent = up[0].Encode(login);
+			var got = ACCOUNT.FromByteArray(Body(up[1].Decode(sent)), false);
+			var reply = new ACCOUNT(new cml_time(0x6B203379)).ToByteArray();
+			var back = ACCOUNT.FromByteArray(Body(down[1].Decode(down[0].Encode(reply))), false);
+
+			Assert.NotEqual(login, sent);
+			Assert.Equal(1001u, got.ACCNUM);
+			Assert.Equal(65541u, got.HWVERSION);
+			Assert.Equal("F0F1F2F3F4F5F6F7F8F9FAFB", got.IDCAsString);
+			Assert.False(got.HasTime);
+			Assert.Equal(0x6B203379u, back.Time.Seconds);
+		}
+
+		[Fact]
+		public void PanelEvent_DocumentedFrame_DecodesAndEncodesBack()
+		{
+			var frame = Bytes("46 17 01 02 2C 01 08 01 00 09 02 30 11 0A 01 01 0B 01 03 0C 04 00 00 00 5F FD");
+
+			var pe = PANEL_EVENT.FromByteArray(Body(frame), false);
+
+			Assert.Equal(300u, pe.EventNum);
+			Assert.Equal(0x1130u, pe.CODE);
+			Assert.Equal(1u, pe.PART);
+			Assert.Equal(3u, pe.ZONEUSER);
+			Assert.Equal(frame, pe.ToByteArray());
+			Assert.Equal(Bytes("02 04 01 02 2C 01 FD"), new EVACK(pe.EventNum, CMLEventTag.PANEL_EVENT).ToByteArray());
+		}
+
+		[Fact]
+		public void PanelEvent_UnknownItemTag_RaisesEvnackWithNumberAndTag()
+		{
+			var ex = Assert.Throws<EVNACKException>(() => PANEL_EVENT.FromByteArray(Bytes("46 06 01 01 68 7E 01 00"), false));
+
+			var evnack = new EVNACK(ex.EventNum, ex.UnknownTag).ToByteArray();
+			var back = EVNACK.FromByteArray(Body(evnack), false);
+
+			Assert.Equal(Bytes("03 04 01 01 68 7E FD"), evnack);
+			Assert.Equal(0x68u, back.EventNum);
+			Assert.Equal(0x7E, back.UnknownTag);
+		}
+
+		[Fact]
+		public void Ping_WithoutClosingByte_KeepsItsEventNumberInTheEvack()
+		{
+			var ping = PING.FromByteArray(Body(new PING(9).ToByteArray()), false);
+
+			Assert.Equal(9u, ping.EventNum);
+			Assert.Equal(Bytes("02 05 01 01 09 04 00 FD"), new EVACK(ping.EventNum, CMLEventTag.PING).ToByteArray());
+		}
+
+		[Fact]
+		public void QueuedCommands_AreTheDocumentedFrames()
+		{
+			Assert.Equal(Bytes("0F 13 01 01 0C 3C 0E 00 01 FF 01 09 01 01 02 02 01 FF 03 01 01 FD"),
+				new CMLCmd_SC_ARM_DISARM(12, 1, 2).ToByteArray());
+			Assert.Equal(Bytes("0F 15 01 01 0D 43 10 00 01 FF 01 0B 01 01 01 03 00 04 04 31 32 33 34 FD"),
+				new CMLCmd_MOBILE_APP_ARM_DISARM_CODE(13, 1, 0, "1234").ToByteArray());
+			Assert.Equal(Bytes("0F 16 01 01 0E 47 11 00 01 FF 01 0C 00 01 01 01 01 00 02 01 05 03 01 00 FD"),
+				new CMLCmd_ACT_ON_OC(14, 1, CMLCmd_ACT_ON_OC.ACTION_PULSE, 5).ToByteArray());
+			Assert.Equal(Bytes("10 0C 01 01 0F 08 05 28 03 00 01 03 0A 00 FD"),
+				new CMLSettingArmAllowed(15, CMLSettingArmAllowed.ARM_DISALLOWED_DEBT).ToByteArray());
+		}
+
+		[Theory]
+		[InlineData("02 0A 01 01 05 0F 05 3C 03 03 01 04", CMLCommand.SC_ARM_DISARM, 4)]
+		[InlineData("02 0A 01 01 06 0F 05 43 03 03 01 05", CMLCommand.MOBILE_APP_ARM_DISARM_CODE, 5)]
+		[InlineData("02 0A 01 01 07 0F 05 47 03 03 01 01", CMLCommand.ACT_ON_OC, 1)]
+		public void PanelEvack_ForAQueuedCommand_CarriesTheDeviceResult(string frame, CMLCommand tag, int result)
+		{
+			var evack = EVACK.FromByteArray(Bytes(frame), false);
+
+			Assert.Equal(CMLEventTag.COMMAND, evack.EventTag);
+			Assert.Equal(tag, evack.Command.CommandTag);
+			Assert.Equal(result, (int)evack.Command.CommandResult);
+		}
+
+		[Fact]
+		public void PanelEvack_ForTheArmAllowedSetting_NamesTheSetting()
+		{
+			var evack = EVACK.FromByteArray(Bytes("02 0C 01 01 08 10 07 08 05 28 03 00 01 03"), false);
+
+			Assert.Equal(8u, evack.EventNum);
+			Assert.Equal(CMLEventTag.SETTING, evack.EventTag);
+			Assert.Equal(CMLSetting.SETTING_ARM_ALLOWED, evack.Setting);
+		}
+
+		/// <summary>
+		/// 012's server: nonce handshake, the panel's message decrypted, the reply sent back to the
+		/// endpoint the data came from and readable by the panel.
+		/// </summary>
+		[Fact]
+		public void CmlServer_DecryptsThePanelAndRepliesToItsEndpoint()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			var server = new CMLServer("127.0.0.1", port, (uint)CMLEncryptionAlgorythm.RC4, "", 5);
+			var data = new BlockingCollection<NetworkEventEventArgs>();
+			server.NetworkEvent += (s, e) => { if (e.EventType == NetworkEventType.DataReceived) data.Add(e); };
+			server.StartListen();
+			try
+			{
+				using (var panel = new TestPanel(port))
+				{
+					panel.Send(new PING(7).ToByteArray());
+					NetworkEventEventArgs got;
+					Assert.True(data.TryTake(out got, 5000));
+					Assert.Equal(new PING(7).ToByteArray(), got.ByteData);
+
+					server.SendToClient(got.EndPoint, new EVACK(7, CMLEventTag.PING).ToByteArray());
+					var reply = panel.Next(CMLEventTag.EVACK);
+
+					Assert.NotNull(reply);
+					Assert.Equal(7u, EVACK.FromByteArray(reply, false).EventNum);
+				}
+			}
+			finally
+			{
+				server.StopServer();
+			}
+		}
+	}
+}

@@ -1,0 +1,296 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceProcess;
+using QuariRo.CML.Common;
+using QuariRo.CML.WindowsService;
+using QuariRo.CML.WindowsService.Enums;
+using QuariRo.Common.AndromedaConfig;
+using QuariRo.Common.DB;
+using QuariRo.Stubs.SqlServer;
+using Xunit;
+
+namespace QuariRo.Tests.Cml
+{
+	/// <summary>
+	/// The CML service started as `-console` starts it (OnStart), reading its source from the A28
+	/// stand-in and its event manager from the ini; the CML source listens on a free port and asks
+	/// for a PING every 2 s, so a silent panel is dropped after 5 s.
+	/// </summary>
+	public sealed class CmlServiceFixture : IDisposable
+	{
+		public readonly TestEvMan EvMan = new TestEvMan();
+		public readonly CMLService Service = new CMLService();
+		public readonly Database Db;
+		public readonly int Port;
+
+		public CmlServiceFixture()
+		{
+			Db = A28StandIn.Start().Database;
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			lock (Db)
+			{
+				var source = Db["EventSource"].Where("EventSourceGUID", new Guid("C814715A-A83B-4AB4-B181-8E517DA02F7C")).First();
+				source["Params"] = "InternalNumber=9000;CommChannelNum=1;ObjNumShift=0;Host=0.0.0.0;Port=" + Port + ";ChannelType=5;CryptoMethod=1;PingInterval=2";
+				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3001" }, { "EventTemplateName", "Default" } });
+				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3002" }, { "EventTemplateName", "Default" }, { "TransmitterID", "0000000000000000000C3002" } });
+			}
+			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
+			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, new object[] { new string[0] });
+			for (var i = 0; i < 50 && EvMan.Frames.Count == 0; i++)
+			{
+				try
+				{
+					using (new TcpClient("127.0.0.1", Port))
+						break;
+				}
+				catch (SocketException)
+				{
+					System.Threading.Thread.Sleep(100);
+				}
+			}
+		}
+
+		public int DisconnectFilter
+		{
+			set { typeof(CMLService).GetField("m_DisconnectFilterInterval", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Service, value); }
+		}
+
+		public void Dispose()
+		{
+			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, null);
+			EvMan.Dispose();
+		}
+	}
+
+	public class CmlServiceTests : IClassFixture<CmlServiceFixture>
+	{
+		private readonly CmlServiceFixture _f;
+
+		public CmlServiceTests(CmlServiceFixture fixture)
+		{
+			_f = fixture;
+		}
+
+		private int Queue(string idc, int tag, int type, string param)
+		{
+			using (var cn = AndromedaDBCon.Instance.GetConnection())
+			{
+				cn.Open();
+				var cmd = new SqlCommand("CMLCommandAdd", cn) { CommandType = CommandType.StoredProcedure };
+				cmd.Parameters.Add(new SqlParameter("@RecordID", SqlDbType.Int) { Direction = ParameterDirection.InputOutput, Value = DBNull.Value });
+				cmd.Parameters.AddWithValue("@DeviceIDC", idc);
+				cmd.Parameters.AddWithValue("@CommandTag", tag);
+				cmd.Parameters.AddWithValue("@CommandType", type);
+				cmd.Parameters.AddWithValue("@CommandParam", param);
+				cmd.ExecuteNonQuery();
+				return (int)cmd.Parameters["@RecordID"].Value;
+			}
+		}
+
+		private static byte[] Answer(uint number, CMLCommand tag, byte result)
+		{
+			var frame = new byte[] { 0x02, 0x0A, 0x01, 0x01, (byte)number, 0x0F, 0x05, (byte)tag, 0x03, 0x03, 0x01, result };
+			return ByteStaffing.ProcessForSending(frame).Concat(new[] { ByteStaffing.END }).ToArray();
+		}
+
+		[Fact]
+		public void Login_KnownTransmitter_RegistersItRepliesAndReportsZZWE()
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				var reply = panel.Login(3002, "0000000000000000000C3002");
+
+				Assert.NotNull(reply);
+				Assert.True(Math.Abs((reply.Value.Time.ToDateTime() - DateTime.Now).TotalSeconds) < 5);
+				Assert.NotNull(_f.EvMan.Next("18003002ZZWE"));
+				lock (_f.Db)
+				{
+					var objectId = _f.Db["Object"].Where("ObjectNumber", "3002").First()["ObjectID"];
+					Assert.Equal(65541, _f.Db["ObjectDevice"].Where("ObjectID", objectId).First()["DeviceHWVersion"]);
+				}
+			}
+		}
+
+		[Fact]
+		public void PanelEvent_IsAcknowledgedAndForwarded()
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				panel.Login(2101, "0000000000000000000D2101");
+				panel.Send(new PANEL_EVENT(41, 0, 0x1130, 1, 3, cml_time.FromDateTime(DateTime.Now)).ToByteArray());
+
+				Assert.Equal(41u, EVACK.FromByteArray(panel.Next(CMLEventTag.EVACK), false).EventNum);
+				Assert.NotNull(_f.EvMan.Next("5015 18002101113000100"));
+			}
+		}
+
+		[Fact]
+		public void Ping_IsAnsweredWithEvackPing()
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				panel.Login(2102, "0000000000000000000D2102");
+				panel.Send(new PING(77).ToByteArray());
+
+				var evack = EVACK.FromByteArray(panel.Next(CMLEventTag.EVACK), false);
+				Assert.Equal(77u, evack.EventNum);
+				Assert.Equal(CMLEventTag.PING, evack.EventTag);
+			}
+		}
+
+		[Fact]
+		public void UndecodableFrame_GetsEvnackNamingTheTag()
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				panel.Login(2103, "0000000000000000000D2103");
+				panel.Send(new byte[] { 0x46, 0x06, 0x01, 0x01, 0x2A, 0x7E, 0x01, 0x00, 0xFD });
+
+				var evnack = EVNACK.FromByteArray(panel.Next(CMLEventTag.EVNACK), false);
+				Assert.Equal(0x2Au, evnack.EventNum);
+				Assert.Equal(0x7E, evnack.UnknownTag);
+			}
+		}
+
+		[Fact]
+		public void QueuedArmCommand_ReachesThePanel_AndItsEvackIsStoredAndReported()
+		{
+			const string idc = "0000000000000000000D2104";
+			using (var panel = new TestPanel(_f.Port))
+			{
+				panel.Login(2104, idc);
+				var record = Queue(idc, 60, 255, "partNumber=2;arm=1");
+				panel.Send(new PING(1).ToByteArray());
+
+				var command = panel.Next(CMLEventTag.COMMAND);
+				Assert.Equal(new CMLCmd_SC_ARM_DISARM((uint)record, 1, 2).ToByteArray().Reverse().Skip(1).Reverse(), command);
+				Assert.Equal(QueueStateEnum.Sent, DBWorker.CMLCommandInfo(record).QueueState);
+				panel.Send(Answer((uint)record, CMLCommand.SC_ARM_DISARM, 0));
+
+				Assert.NotNull(_f.EvMan.Next("18002104ZZUH"));
+				var stored = DBWorker.CMLCommandInfo(record);
+				Assert.Equal(QueueStateEnum.Received, stored.QueueState);
+				Assert.Equal(0, stored.CommandResult);
+			}
+		}
+
+		[Fact]
+		public void SilentPanel_IsDropped_AndZZWFFollowsTheDisconnectFilter()
+		{
+			_f.DisconnectFilter = 2;
+			try
+			{
+				using (var panel = new TestPanel(_f.Port))
+				{
+					panel.Login(2105, "0000000000000000000D2105");
+
+					Assert.True(panel.WaitClosed(15));
+				}
+				Assert.NotNull(_f.EvMan.Next("18002105ZZWF", 15));
+			}
+			finally
+			{
+				_f.DisconnectFilter = 120;
+			}
+		}
+
+		[Theory]
+		[InlineData(1002u, "0000000000000000000B2002", "ZZWH")]
+		[InlineData(1003u, "0000000000000000000A1001", "ZZWI")]
+		public void Login_TransmitterOfAnotherObject_IsRejected(uint account, string idc, string code)
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				Assert.Null(panel.Login(account, idc));
+				Assert.True(panel.WaitClosed(5));
+				Assert.NotNull(_f.EvMan.Next(code + "00" + account.ToString("0000")));
+			}
+		}
+
+		[Fact]
+		public void Login_UnknownObject_IsAcceptedWithZZWG()
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				Assert.NotNull(panel.Login(2106, "0000000000000000000D2106"));
+				Assert.NotNull(_f.EvMan.Next("18009000ZZWG002106"));
+			}
+		}
+
+		[Fact]
+		public void Login_ObjectWithoutTransmitter_BindsThePanelsTransmitter()
+		{
+			using (var panel = new TestPanel(_f.Port))
+			{
+				Assert.NotNull(panel.Login(3001, "0000000000000000000E3001"));
+				lock (_f.Db)
+					Assert.Equal("0000000000000000000E3001", _f.Db["Object"].Where("ObjectNumber", "3001").First()["TransmitterID"]);
+			}
+		}
+
+		[Fact]
+		public void SecondConnectionOfATransmitter_ClosesTheFirst_WithoutNewZZWE()
+		{
+			const string idc = "0000000000000000000D2107";
+			using (var first = new TestPanel(_f.Port))
+			using (var second = new TestPanel(_f.Port))
+			{
+				first.Login(2107, idc);
+				Assert.NotNull(_f.EvMan.Next("18002107ZZWE"));
+				second.Login(2107, idc);
+
+				Assert.True(first.WaitClosed(5));
+				second.Send(new PANEL_EVENT(5, 0, 0x3401, 1, 1, cml_time.FromDateTime(DateTime.Now)).ToByteArray());
+				var next = _f.EvMan.Next("002107");
+				Assert.Contains("3401", next);
+			}
+		}
+
+		[Theory]
+		[InlineData(60, "partNumber=2;arm=1", 4, "18002108ZZUJ002000")]
+		[InlineData(67, "partNumber=1;arm=0;code=1234", 4, "18002108ZZUK001000")]
+		[InlineData(67, "partNumber=1;arm=0;code=1234", 5, "18002108ZZUI")]
+		public void ArmResult_DecidesTheReportedEvent(int tag, string param, byte result, string frame)
+		{
+			const string idc = "0000000000000000000D2108";
+			using (var panel = new TestPanel(_f.Port))
+			{
+				panel.Login(2108, idc);
+				var record = Queue(idc, tag, 255, param);
+				panel.Send(new PING(1).ToByteArray());
+				Assert.NotNull(panel.Next(CMLEventTag.COMMAND));
+				panel.Send(Answer((uint)record, (CMLCommand)tag, result));
+
+				Assert.NotNull(_f.EvMan.Next(frame));
+				Assert.Equal(result, DBWorker.CMLCommandInfo(record).CommandResult);
+			}
+		}
+
+		[Fact]
+		public void OutputCommandResult_IsStoredAsThePanelSentIt()
+		{
+			const string idc = "0000000000000000000D2109";
+			using (var panel = new TestPanel(_f.Port))
+			{
+				panel.Login(2109, idc);
+				var record = Queue(idc, 71, 255, "relayNumber=1;actionType=1;pulseInterval=0");
+				panel.Send(new PING(1).ToByteArray());
+				Assert.NotNull(panel.Next(CMLEventTag.COMMAND));
+				panel.Send(Answer((uint)record, CMLCommand.ACT_ON_OC, 1));
+
+				for (var i = 0; i < 30 && DBWorker.CMLCommandInfo(record).QueueState != QueueStateEnum.Received; i++)
+					System.Threading.Thread.Sleep(100);
+				Assert.Equal(1, DBWorker.CMLCommandInfo(record).CommandResult);
+			}
+		}
+	}
+}
