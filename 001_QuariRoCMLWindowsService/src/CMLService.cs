@@ -283,7 +283,8 @@ namespace QuariRo.CML.WindowsService
         private void OnEvManNetworkException(EvManNetworkErrorEventArgs e)
         {
             logger.Error("OnEvManNetworkException: {0}", e.ReceivedException);
-            CreateEvManMessenger();
+            // reconnect by the timeout timer (5 s), not at once: an unreachable EvMan would loop without pause
+            CreateEvManTimeoutTimer();
         }
 
         private void DestroyEvMan()

@@ -23,11 +23,14 @@ namespace QuariRo.CML.Network
         private ICMLCrypter m_decrypter = new CMLCryptoNone();
 
         private bool m_cryptSet;
+        private readonly IPEndPoint m_remoteEndpoint;
 
         public CMLDevice(Socket sock, CMLEncryptionAlgorythm cryptMethod, byte[] masterKey)
         {
             Sock = sock;
             Address = sock.ToString();
+            // запоминаем адрес при подключении: после сброса соединения (RST) Socket.RemoteEndPoint бросает исключение
+            m_remoteEndpoint = (IPEndPoint)sock.RemoteEndPoint;
 
             if (cryptMethod == CMLEncryptionAlgorythm.RC4)
             {
@@ -68,7 +71,7 @@ namespace QuariRo.CML.Network
             {
                 if (Sock == null) return null;
                 if (!Sock.Connected) return null;
-                return (IPEndPoint)Sock.RemoteEndPoint;
+                return m_remoteEndpoint;
             }
         }
 

@@ -45,18 +45,8 @@ namespace QuariRo.Tests.Cml
 			}
 			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
 			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, new object[] { new string[0] });
-			for (var i = 0; i < 50 && EvMan.Frames.Count == 0; i++)
-			{
-				try
-				{
-					using (new TcpClient("127.0.0.1", Port))
-						break;
-				}
-				catch (SocketException)
-				{
-					System.Threading.Thread.Sleep(100);
-				}
-			}
+			// the service connects to the event manager and opens its port while OnStart returns
+			System.Threading.Thread.Sleep(1500);
 		}
 
 		public int DisconnectFilter
