@@ -1123,8 +1123,9 @@ namespace QuariRo.CML.WindowsService
                             }
                         }
                     }
-                    CreateEvManMessenger();
+                    // the timer first: the connect callback of the messenger stops it and may come at once
                     CreateEvManTimeoutTimer();
+                    CreateEvManMessenger();
                     logger.Info("CreateCMLServers: Служба запущена");
                 }
                 else

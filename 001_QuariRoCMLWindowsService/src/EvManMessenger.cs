@@ -111,11 +111,12 @@ namespace QuariRo.CML.WindowsService
 
             try
             {
-                m_sock.Send(data, data.Length, SocketFlags.None);
+                // DataSent comes before the bytes go out: the ACK can arrive before Send returns
                 if (OnEvManDataSent != null)
                 {
                     OnEvManDataSent(new EventArgs());
                 }
+                m_sock.Send(data, data.Length, SocketFlags.None);
             }
             catch (Exception ex)
             {

@@ -20,7 +20,7 @@ namespace QuariRo.Tests.Cml
 	/// <summary>
 	/// The CML service started as `-console` starts it (OnStart), reading its source from the A28
 	/// stand-in and its event manager from the ini; the CML source listens on a free port and asks
-	/// for a PING every 2 s, so a silent panel is dropped after 5 s.
+	/// for a PING every 30 s.
 	/// </summary>
 	public sealed class CmlServiceFixture : IDisposable
 	{
@@ -39,7 +39,7 @@ namespace QuariRo.Tests.Cml
 			lock (Db)
 			{
 				var source = Db["EventSource"].Where("EventSourceGUID", new Guid("C814715A-A83B-4AB4-B181-8E517DA02F7C")).First();
-				source["Params"] = "InternalNumber=9000;CommChannelNum=1;ObjNumShift=0;Host=0.0.0.0;Port=" + Port + ";ChannelType=5;CryptoMethod=1;PingInterval=2";
+				source["Params"] = "InternalNumber=9000;CommChannelNum=1;ObjNumShift=0;Host=0.0.0.0;Port=" + Port + ";ChannelType=5;CryptoMethod=1;PingInterval=30";
 				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3001" }, { "EventTemplateName", "Default" } });
 				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3002" }, { "EventTemplateName", "Default" }, { "TransmitterID", "0000000000000000000C3002" } });
 			}
@@ -52,6 +52,20 @@ namespace QuariRo.Tests.Cml
 		public int DisconnectFilter
 		{
 			set { typeof(CMLService).GetField("m_DisconnectFilterInterval", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Service, value); }
+		}
+
+		/// <summary>
+		/// The connected device of that account (sources allow a PING interval of 30 s at least, so
+		/// a test shortens the device's idle limit instead of waiting minutes).
+		/// </summary>
+		public ConnectedDevice Device(uint account)
+		{
+			var sources = (System.Collections.IEnumerable)typeof(CMLService).GetField("_eventSources", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Service);
+			foreach (var source in sources)
+				foreach (ConnectedDevice d in (System.Collections.IEnumerable)source.GetType().GetProperty("Devices").GetValue(source))
+					if (d.ACCNUM == account)
+						return d;
+			return null;
 		}
 
 		public void Dispose()
@@ -162,7 +176,8 @@ namespace QuariRo.Tests.Cml
 				panel.Send(new PING(1).ToByteArray());
 
 				var command = panel.Next(CMLEventTag.COMMAND);
-				Assert.Equal(new CMLCmd_SC_ARM_DISARM((uint)record, 1, 2).ToByteArray().Reverse().Skip(1).Reverse(), command);
+				var expected = new CMLCmd_SC_ARM_DISARM((uint)record, 1, 2).ToByteArray();
+				Assert.Equal(expected.Take(expected.Length - 1), command);
 				Assert.Equal(QueueStateEnum.Sent, DBWorker.CMLCommandInfo(record).QueueState);
 				panel.Send(Answer((uint)record, CMLCommand.SC_ARM_DISARM, 0));
 
@@ -182,6 +197,7 @@ namespace QuariRo.Tests.Cml
 				using (var panel = new TestPanel(_f.Port))
 				{
 					panel.Login(2105, "0000000000000000000D2105");
+					_f.Device(2105).PingPeriodInSec = 2;
 
 					Assert.True(panel.WaitClosed(15));
 				}
@@ -240,27 +256,29 @@ namespace QuariRo.Tests.Cml
 
 				Assert.True(first.WaitClosed(5));
 				second.Send(new PANEL_EVENT(5, 0, 0x3401, 1, 1, cml_time.FromDateTime(DateTime.Now)).ToByteArray());
-				var next = _f.EvMan.Next("002107");
-				Assert.Contains("3401", next);
+				Assert.NotNull(_f.EvMan.Next("5015 18002107340100100"));
+				Assert.Single(_f.EvMan.Seen, f => f.Contains("18002107ZZWE"));
 			}
 		}
 
 		[Theory]
-		[InlineData(60, "partNumber=2;arm=1", 4, "18002108ZZUJ002000")]
-		[InlineData(67, "partNumber=1;arm=0;code=1234", 4, "18002108ZZUK001000")]
-		[InlineData(67, "partNumber=1;arm=0;code=1234", 5, "18002108ZZUI")]
-		public void ArmResult_DecidesTheReportedEvent(int tag, string param, byte result, string frame)
+		[InlineData(2108u, 60, "partNumber=2;arm=1", 4, "ZZUJ002000")]
+		[InlineData(2110u, 67, "partNumber=1;arm=0;code=1234", 4, "ZZUK001000")]
+		[InlineData(2111u, 67, "partNumber=1;arm=0;code=1234", 5, "ZZUI")]
+		public void ArmResult_DecidesTheReportedEvent(uint account, int tag, string param, byte result, string code)
 		{
-			const string idc = "0000000000000000000D2108";
+			var idc = "0000000000000000000D" + account;
 			using (var panel = new TestPanel(_f.Port))
 			{
-				panel.Login(2108, idc);
+				panel.Login(account, idc);
 				var record = Queue(idc, tag, 255, param);
 				panel.Send(new PING(1).ToByteArray());
 				Assert.NotNull(panel.Next(CMLEventTag.COMMAND));
 				panel.Send(Answer((uint)record, (CMLCommand)tag, result));
 
-				Assert.NotNull(_f.EvMan.Next(frame));
+				Assert.NotNull(_f.EvMan.Next("1800" + account + code));
+				for (var i = 0; i < 30 && DBWorker.CMLCommandInfo(record).QueueState != QueueStateEnum.Received; i++)
+					System.Threading.Thread.Sleep(100);
 				Assert.Equal(result, DBWorker.CMLCommandInfo(record).CommandResult);
 			}
 		}

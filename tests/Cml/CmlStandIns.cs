@@ -21,6 +21,7 @@ namespace QuariRo.Tests.Cml
 	{
 		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
 		public readonly BlockingCollection<string> Frames = new BlockingCollection<string>();
+		public readonly ConcurrentQueue<string> Seen = new ConcurrentQueue<string>();
 
 		public TestEvMan()
 		{
@@ -58,6 +59,7 @@ namespace QuariRo.Tests.Cml
 							continue;
 						}
 						Frames.Add(Encoding.UTF8.GetString(frame.ToArray()));
+						Seen.Enqueue(Encoding.UTF8.GetString(frame.ToArray()));
 						frame.Clear();
 						stream.WriteByte(0x06);
 					}

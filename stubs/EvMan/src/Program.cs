@@ -35,12 +35,13 @@ namespace QuariRo.Stubs.EvMan
 
 		private static void Serve(TcpClient client)
 		{
-			var peer = client.Client.RemoteEndPoint;
-			Print("{0} connected", peer);
+			EndPoint peer = null;
 			var frame = new List<byte>();
 			var buffer = new byte[1024];
 			try
 			{
+				peer = client.Client.RemoteEndPoint;
+				Print("{0} connected", peer);
 				using (client)
 				{
 					var stream = client.GetStream();

@@ -127,6 +127,10 @@ namespace QuariRo.Stubs.SqlServer
 			var row = c.Db["CMLCommand"].Where("RecordID", recordId).FirstOrDefault();
 			if (row == null)
 				throw new ProcedureException(string.Format("Command {0} does not exist.", recordId));
+			// A queue state only moves forward: the service records Sent after the send returns,
+			// and a fast panel's answer (Received, with its result) may already be stored.
+			if (Convert.ToInt32(c.Required("QueueState")) < Convert.ToInt32(row["QueueState"]))
+				return;
 			row["CommandValue"] = c["CommandValue"];
 			row["CommandResult"] = c["CommandResult"];
 			row["QueueState"] = c.Required("QueueState");
