@@ -59,7 +59,7 @@ namespace QuariRo.Tests
 
 			var one = EventSourceDBWorker.GetCommonEventSourceConfig(a => a.EventSourceID == listed.EventSourceId);
 
-			Assert.Equal(7003, Assert.IsType<TcpIpTransportProtocolConfiguration>(one.TransportProtocol).Port);
+			Assert.Equal(((TcpIpTransportProtocolConfiguration)listed.TransportProtocol).Port, Assert.IsType<TcpIpTransportProtocolConfiguration>(one.TransportProtocol).Port);
 			Assert.Null(EventSourceDBWorker.GetCommonEventSourceConfig(a => a.EventSourceID == -5));
 		}
 

@@ -68,7 +68,7 @@ namespace QuariRo.Neman.Network
                 for (int i = 0; i < this.m_clients.Count; )
                 {
                     var dev = this.m_clients[i++];
-                    if (dev != null && dev.Client.Client != null && dev.Client.Client.RemoteEndPoint != null)
+                    if (dev != null && dev.Client.Client != null && dev.Client.Client.Connected && dev.Client.Client.RemoteEndPoint != null)
                     {
                         yield return (IPEndPoint)dev.Client.Client.RemoteEndPoint;
                     }

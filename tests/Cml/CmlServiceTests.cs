@@ -178,10 +178,15 @@ namespace QuariRo.Tests.Cml
 				var command = panel.Next(CMLEventTag.COMMAND);
 				var expected = new CMLCmd_SC_ARM_DISARM((uint)record, 1, 2).ToByteArray();
 				Assert.Equal(expected.Take(expected.Length - 1), command);
+				for (var i = 0; i < 30 && DBWorker.CMLCommandInfo(record).QueueState != QueueStateEnum.Sent; i++)
+					System.Threading.Thread.Sleep(100);
 				Assert.Equal(QueueStateEnum.Sent, DBWorker.CMLCommandInfo(record).QueueState);
 				panel.Send(Answer((uint)record, CMLCommand.SC_ARM_DISARM, 0));
 
 				Assert.NotNull(_f.EvMan.Next("18002104ZZUH"));
+				// the event goes out before the service stores the answer
+				for (var i = 0; i < 30 && DBWorker.CMLCommandInfo(record).QueueState != QueueStateEnum.Received; i++)
+					System.Threading.Thread.Sleep(100);
 				var stored = DBWorker.CMLCommandInfo(record);
 				Assert.Equal(QueueStateEnum.Received, stored.QueueState);
 				Assert.Equal(0, stored.CommandResult);

@@ -36,7 +36,7 @@ namespace QuariRo.Tests.Cml
 						new Thread(() => Serve(client)) { IsBackground = true }.Start();
 					}
 				}
-				catch (SocketException) { }
+				catch (Exception) { }
 			}) { IsBackground = true }.Start();
 		}
 

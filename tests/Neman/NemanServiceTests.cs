@@ -1,0 +1,125 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceProcess;
+using System.Text;
+using System.Threading;
+using QuariRo.Common.AndromedaConfig;
+using QuariRo.Neman.WindowsService;
+using QuariRo.Stubs.SqlServer;
+using QuariRo.Tests.Cml;
+using Xunit;
+
+namespace QuariRo.Tests.Neman
+{
+	/// <summary>
+	/// The Neman service started as `-console` starts it (OnStart): its Neman source comes from the
+	/// A28 stand-in (ServerId 1, a free port, reconnect filter 3 s), its event manager from the ini.
+	/// </summary>
+	public sealed class NemanServiceFixture : IDisposable
+	{
+		public const int ReconnectFilter = 3;
+		public readonly TestEvMan EvMan = new TestEvMan();
+		public readonly NemanEventSourceWindowsService Service = new NemanEventSourceWindowsService();
+		public readonly int Port;
+
+		public NemanServiceFixture()
+		{
+			var db = A28StandIn.Start().Database;
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			lock (db)
+				db["EventSource"].Where("Name", "Neman devices").First()["Params"] =
+					"InternalNumber=9001;CommChannelNum=1;ObjNumShift=0;Host=0.0.0.0;Port=" + Port + ";ChannelType=5;ServerId=0000001;ReconnectFilterInterval=" + ReconnectFilter;
+			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
+			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, new object[] { new string[0] });
+			// data is dropped until the service is connected to the event manager
+			Thread.Sleep(1500);
+		}
+
+		/// <summary>
+		/// A device: connects and sends one frame.
+		/// </summary>
+		public TcpClient Device(string frame)
+		{
+			var device = new TcpClient("127.0.0.1", Port);
+			Thread.Sleep(300);
+			Send(device, frame);
+			return device;
+		}
+
+		public static void Send(TcpClient device, string frame)
+		{
+			var bytes = Encoding.ASCII.GetBytes(frame + "\r\n");
+			device.GetStream().Write(bytes, 0, bytes.Length);
+		}
+
+		public void Dispose()
+		{
+			// EvMan stays listening (see LLR8000ParserTests.Dispose)
+			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, null);
+		}
+	}
+
+	public class NemanServiceTests : IClassFixture<NemanServiceFixture>
+	{
+		private readonly NemanServiceFixture _f;
+
+		public NemanServiceTests(NemanServiceFixture fixture)
+		{
+			_f = fixture;
+		}
+
+		[Fact]
+		public void Log1Frame_ReachesEvManAsContactId_AfterZZWEOnTheFirstFrame()
+		{
+			using (_f.Device("$$$#0000001#0002201#LOG1(5)(23)(1)(2)"))
+			{
+				Assert.NotNull(_f.EvMan.Next("5001 18002201ZZWE000000"));
+				Assert.NotNull(_f.EvMan.Next("5015 18002201E130002001"));
+			}
+		}
+
+		[Fact]
+		public void FrameForAnotherServerId_GetsZZUG_AndTheConnectionIsClosed()
+		{
+			using (var device = _f.Device("$$$#0000002#0002202#LOG1(5)(23)(1)(2)"))
+			{
+				Assert.NotNull(_f.EvMan.Next("5001 18002202ZZUG000000"));
+				device.ReceiveTimeout = 5000;
+				Assert.Equal(0, device.GetStream().Read(new byte[1], 0, 1));
+				Assert.DoesNotContain(_f.EvMan.Seen, f => f.Contains("18002202ZZWE") || f.Contains("18002202E130"));
+			}
+		}
+
+		[Fact]
+		public void DeviceGone_GetsZZWF_OnceTheReconnectFilterHasPassed()
+		{
+			using (_f.Device("$$$#0000001#0002203#LOG1(5)(6)(0)(1)"))
+				Assert.NotNull(_f.EvMan.Next("18002203ZZWE"));
+			var gone = Stopwatch.StartNew();
+
+			Assert.NotNull(_f.EvMan.Next("5001 18002203ZZWF000000", 15));
+			Assert.True(gone.Elapsed.TotalSeconds >= NemanServiceFixture.ReconnectFilter);
+		}
+
+		[Fact]
+		public void UnknownLog1Code_SendsNoEvent_ButTheDeviceStillCountsAsConnected()
+		{
+			using (var device = _f.Device("$$$#0000001#0002204#LOG1(5)(37)(1)(2)"))
+			{
+				Assert.NotNull(_f.EvMan.Next("5001 18002204ZZWE000000"));
+				Thread.Sleep(300);
+				NemanServiceFixture.Send(device, "$$$#0000001#0002204#LOG1(6)(7)(1)(0)");
+
+				Assert.StartsWith("5015 18002204E401000001", _f.EvMan.Next("18002204"));
+			}
+		}
+	}
+}
