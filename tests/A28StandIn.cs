@@ -1,8 +1,12 @@
 // Test helper: starts the A28 database stand-in (stubs/SqlServer) once per test run, on a free
 // port, and points the Andromeda.ini beside the tests at it. Tests that reach the database call
-// A28StandIn.Start() first.
+// A28StandIn.Start() first. FreePort and Run serve the service fixtures.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceProcess;
 using QuariRo.Common.AndromedaConfig;
 using QuariRo.Stubs.SqlServer;
 
@@ -22,6 +26,27 @@ namespace QuariRo.Tests
 		public static TdsServer Start()
 		{
 			return server.Value;
+		}
+
+		/// <summary>
+		/// A TCP port that nothing listens on now.
+		/// </summary>
+		public static int FreePort()
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			return port;
+		}
+
+		/// <summary>
+		/// Runs the service's OnStart or OnStop, as `-console` and the service host do.
+		/// </summary>
+		public static void Run(ServiceBase service, string method)
+		{
+			typeof(ServiceBase).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(service, method == "OnStart" ? new object[] { new string[0] } : null);
 		}
 	}
 }

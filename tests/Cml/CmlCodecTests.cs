@@ -142,10 +142,7 @@ namespace QuariRo.Tests.Cml
 		[Fact]
 		public void CmlServer_DecryptsThePanelAndRepliesToItsEndpoint()
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			var port = A28StandIn.FreePort();
 			var server = new CMLServer("127.0.0.1", port, (uint)CMLEncryptionAlgorythm.RC4, "", 5);
 			var data = new BlockingCollection<NetworkEventEventArgs>();
 			server.NetworkEvent += (s, e) => { if (e.EventType == NetworkEventType.DataReceived) data.Add(e); };

@@ -32,10 +32,7 @@ namespace QuariRo.Tests.Cml
 		public CmlServiceFixture()
 		{
 			Db = A28StandIn.Start().Database;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			Port = A28StandIn.FreePort();
 			lock (Db)
 			{
 				var source = Db["EventSource"].Where("EventSourceGUID", new Guid("C814715A-A83B-4AB4-B181-8E517DA02F7C")).First();
@@ -44,7 +41,7 @@ namespace QuariRo.Tests.Cml
 				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3002" }, { "EventTemplateName", "Default" }, { "TransmitterID", "0000000000000000000C3002" } });
 			}
 			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
-			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, new object[] { new string[0] });
+			A28StandIn.Run(Service, "OnStart");
 			// the service connects to the event manager and opens its port while OnStart returns
 			System.Threading.Thread.Sleep(1500);
 		}
@@ -70,7 +67,7 @@ namespace QuariRo.Tests.Cml
 
 		public void Dispose()
 		{
-			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, null);
+			A28StandIn.Run(Service, "OnStop");
 			EvMan.Dispose();
 		}
 	}

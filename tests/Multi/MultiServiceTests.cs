@@ -31,15 +31,12 @@ namespace QuariRo.Tests.Multi
 		public MultiServiceFixture()
 		{
 			Db = A28StandIn.Start().Database;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			Port = A28StandIn.FreePort();
 			lock (Db)
 				Db["EventSource"].Where("Name", "LLR8000 over TCP").First()["Params"] =
 					"InternalNumber=9002;CommChannelNum=1;ObjNumShift=0;ChannelType=4;Transport=TCP;TcpHost=0.0.0.0;TcpPort=" + Port + ";Protocol=LLR8000";
 			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
-			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, new object[] { new string[0] });
+			A28StandIn.Run(Service, "OnStart");
 		}
 
 		/// <summary>
@@ -55,7 +52,7 @@ namespace QuariRo.Tests.Multi
 		public void Dispose()
 		{
 			// EvMan stays listening (see LLR8000ParserTests.Dispose)
-			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, null);
+			A28StandIn.Run(Service, "OnStop");
 		}
 	}
 

@@ -30,15 +30,12 @@ namespace QuariRo.Tests.Neman
 		public NemanServiceFixture()
 		{
 			var db = A28StandIn.Start().Database;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			Port = A28StandIn.FreePort();
 			lock (db)
 				db["EventSource"].Where("Name", "Neman devices").First()["Params"] =
 					"InternalNumber=9001;CommChannelNum=1;ObjNumShift=0;Host=0.0.0.0;Port=" + Port + ";ChannelType=5;ServerId=0000001;ReconnectFilterInterval=" + ReconnectFilter;
 			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
-			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, new object[] { new string[0] });
+			A28StandIn.Run(Service, "OnStart");
 			// data is dropped until the service is connected to the event manager
 			Thread.Sleep(1500);
 		}
@@ -63,7 +60,7 @@ namespace QuariRo.Tests.Neman
 		public void Dispose()
 		{
 			// EvMan stays listening (see LLR8000ParserTests.Dispose)
-			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Service, null);
+			A28StandIn.Run(Service, "OnStop");
 		}
 	}
 
