@@ -372,12 +372,15 @@ namespace QuariRo.Neman.WindowsService
                     try
                     {
                         // A device whose object number is still in the filter came back within the
-                        // interval. Clearing IsFirstMessage suppresses a second ZZWE, and removing
-                        // the entry means no ZZWF is sent for that close.
-                        if (m_reconnectFilter.ContainsKey(device.ObjectNumber))
+                        // interval. Clearing IsFirstMessage suppresses a second ZZWE (so the new
+                        // connection takes its number here), and removing the entry means no ZZWF is
+                        // sent for that close.
+                        if (m_reconnectFilter.ContainsKey((uint)msg.SourceId))
                         {
                             device.IsFirstMessage = false;
-                            m_reconnectFilter.Remove(device.ObjectNumber);
+                            device.ObjectNumber = (uint)msg.SourceId;
+                            device.ObjectNumberShift = eventSource.Config.ObjectNumberShift;
+                            m_reconnectFilter.Remove((uint)msg.SourceId);
                         }
                     }
                     catch (Exception ex)

@@ -107,6 +107,21 @@ namespace QuariRo.Tests.Neman
 		}
 
 		[Fact]
+		public void DeviceBackWithinTheReconnectFilter_GetsNoSecondZZWE_AndNoZZWF_UntilItLeaves()
+		{
+			using (_f.Device("$$$#0000001#0002205#LOG1(5)(23)(1)(2)"))
+				Assert.NotNull(_f.EvMan.Next("5015 18002205E130002001"));
+			Thread.Sleep(1000);
+			using (_f.Device("$$$#0000001#0002205#LOG1(5)(24)(1)(2)"))
+			{
+				Assert.NotNull(_f.EvMan.Next("5015 18002205R130002001"));
+				Assert.Null(_f.EvMan.Next("18002205ZZWF", NemanServiceFixture.ReconnectFilter + 6));
+				Assert.Single(_f.EvMan.Seen, f => f.Contains("18002205ZZWE"));
+			}
+			Assert.NotNull(_f.EvMan.Next("5001 18002205ZZWF000000", 15));
+		}
+
+		[Fact]
 		public void UnknownLog1Code_SendsNoEvent_ButTheDeviceStillCountsAsConnected()
 		{
 			using (var device = _f.Device("$$$#0000001#0002204#LOG1(5)(37)(1)(2)"))
