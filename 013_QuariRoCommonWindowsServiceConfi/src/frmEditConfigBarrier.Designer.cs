@@ -83,7 +83,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             this.tlpHost.Controls.Add(this.lblObjectNumber2000Shift, 0, 4);
             this.tlpHost.Controls.Add(this.lblEventFilteredTime, 0, 6);
             this.tlpHost.Controls.Add(this.lblObjectNumber, 0, 2);
-            this.tlpHost.Controls.Add(this.flpButtons, 1, 14);
+            this.tlpHost.Controls.Add(this.flpButtons, 0, 14);
             this.tlpHost.Controls.Add(this.chkEnabled, 0, 13);
             this.tlpHost.Controls.Add(this.lblInputChannel, 0, 8);
             this.tlpHost.Controls.Add(this.numInternalNumber, 1, 2);

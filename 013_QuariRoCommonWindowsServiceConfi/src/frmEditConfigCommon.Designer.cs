@@ -443,6 +443,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             this.tbTitle.Name = "tbTitle";
             this.tbTitle.Size = new System.Drawing.Size(514, 22);
             this.tbTitle.TabIndex = 2;
+            this.tbTitle.TextChanged += new System.EventHandler(this.InputControlValueChanged);
             // 
             // lblChannelType
             // 

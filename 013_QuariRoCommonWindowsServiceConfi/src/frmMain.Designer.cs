@@ -174,7 +174,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             this.tlpDetailsHost.RowStyles.Add(new System.Windows.Forms.RowStyle());
             this.tlpDetailsHost.RowStyles.Add(new System.Windows.Forms.RowStyle());
             this.tlpDetailsHost.RowStyles.Add(new System.Windows.Forms.RowStyle());
-            this.tlpDetailsHost.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
+            this.tlpDetailsHost.RowStyles.Add(new System.Windows.Forms.RowStyle());
             this.tlpDetailsHost.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
             this.tlpDetailsHost.Size = new System.Drawing.Size(768, 214);
             this.tlpDetailsHost.TabIndex = 0;

@@ -213,6 +213,29 @@ namespace QuariRo.Tests.ConfigTool
 		}
 
 		[Fact]
+		public void CommonEditor_WithTheTitleEmptied_DisablesSave_AndEnterStoresNothing()
+		{
+			var before = EventSourceDBWorker.GetCommonEventSourceConfigs().Count;
+			var saveEnabled = new List<bool>();
+			Run(() =>
+			{
+				var editor = new frmEditConfigCommon { Config = new CommonEventSourceConfig(), ExistingSourceConfigs = AllConfigs() };
+				editor.Show();
+				var title = Field<TextBox>(editor, "tbTitle");
+				var save = Field<Button>(editor, "btnSave");
+				title.Text = "LLR8000 without a title";
+				saveEnabled.Add(save.Enabled);
+				title.Text = "";
+				saveEnabled.Add(save.Enabled);
+				typeof(Form).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { Keys.Enter });
+				editor.Dispose();
+			});
+
+			Assert.Equal(new[] { true, false }, saveEnabled);
+			Assert.Equal(before, EventSourceDBWorker.GetCommonEventSourceConfigs().Count);
+		}
+
+		[Fact]
 		public void MainForm_DisablesEnablesAndDeletesASourceAfterItsQuestion()
 		{
 			var cml = EventSourceType.CmlEventSourceType;
