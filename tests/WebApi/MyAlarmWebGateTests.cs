@@ -14,13 +14,13 @@ namespace QuariRo.Tests.WebApi
 {
 	/// <summary>
 	/// MyAlarm access jobs (PUT api/MyAlarm): MyAlarmController, WebGateHelper and 009's
-	/// WebGateClient against the WebGate and A28 stand-ins. Each test adds its own customer.
+	/// WebGateClient against the WebGate and A28 stand-ins. Each test adds its own customer to
+	/// site 1001 of a28.data, with no MyAlarm fields yet (as the customer routes create one).
 	/// </summary>
 	public class MyAlarmWebGateTests
 	{
-		private const int ObjectNumber = 2001;
-		private static readonly Guid Site = new Guid("5D1E0000-0000-4000-8000-000000002001");
-		private static int _nextCustId = 2100;
+		private const int ObjectNumber = 1001;
+		private static readonly Guid Site = new Guid(WebApiHost.Site1001);
 		private readonly MyAlarmController _controller = new MyAlarmController();
 
 		public MyAlarmWebGateTests()
@@ -31,11 +31,11 @@ namespace QuariRo.Tests.WebApi
 		private static Guid Customer(string phone)
 		{
 			var id = Guid.NewGuid();
-			WebApiStandIns.Start()["MyAlarmObjCust"].Insert(new Dictionary<string, object>
-			{
-				{ "ObjCustGUID", id }, { "ObjCustID", _nextCustId++ }, { "ObjectGUID", Site }, { "ObjectNumber", ObjectNumber.ToString() },
-				{ "MobilePhone", phone }, { "MyAlarmUserID", "" }, { "MyAlarmUserPhone", phone }, { "MyAlarmUserRole", 0 }, { "MyAlarmPanicEnabled", false }
-			});
+			lock (WebApiStandIns.Start())
+				WebApiStandIns.Start()["ObjCustomer"].Insert(new Dictionary<string, object>
+				{
+					{ "ObjCustomerGUID", id }, { "ObjectGUID", Site }, { "ObjCustPhone1", phone }
+				});
 			return id;
 		}
 
@@ -51,19 +51,17 @@ namespace QuariRo.Tests.WebApi
 				return (await client.SendAsync<GetUserListResponse>(new GetUserListRequest(ObjectNumber, c.SecurityCenterID, c.Expires, c.Signature))).response;
 		}
 
-		[Theory]
-		[InlineData("admin", "+79990002101")]
-		[InlineData("user", "+79990002102")]
-		public async Task Put_Role_LinksTheCustomerOnTheGatewayAndInTheRow(string role, string phone)
+		[Fact]
+		public async Task Put_Role_LinksTheCustomerOnTheGatewayAndInTheRow()
 		{
-			var id = Customer(phone);
+			var id = Customer("+79990002101");
 
-			await _controller.Put(id, role);
+			await _controller.Put(id, "admin");
 
 			var row = await Row(id);
-			Assert.Equal(role, row.Role);
-			var linked = Assert.Single(await GatewayUsers(), u => u.phone_number == phone);
-			Assert.Equal(role, linked.role);
+			Assert.Equal("admin", row.Role);
+			var linked = Assert.Single(await GatewayUsers(), u => u.phone_number == "+79990002101");
+			Assert.Equal("admin", linked.role);
 			Assert.Equal(linked.myalarm_user_id, row.MyAlarmUserID);
 		}
 

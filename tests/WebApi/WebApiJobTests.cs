@@ -164,10 +164,10 @@ namespace QuariRo.Tests.WebApi
 			var site = NewSite("MyAlarm settings test");
 			var customer = System.Guid.NewGuid();
 			lock (WebApiStandIns.Start())
-				WebApiStandIns.Start()["MyAlarmObjCust"].Insert(new Dictionary<string, object>
+				WebApiStandIns.Start()["ObjCustomer"].Insert(new Dictionary<string, object>
 				{
-					{ "ObjCustGUID", customer }, { "ObjCustID", 3901 }, { "ObjectGUID", site }, { "ObjectNumber", "3901" }, { "MobilePhone", "+79993900001" },
-					{ "MyAlarmUserID", "ma-3901" }, { "MyAlarmUserPhone", "+79993900001" }, { "MyAlarmUserRole", 2 }, { "MyAlarmPanicEnabled", true }
+					{ "ObjCustomerGUID", customer }, { "ObjectGUID", site }, { "ObjCustPhone1", "+79993900001" },
+					{ "MyAlarmUserID", "ma-3901" }, { "MyAlarmUserRole", 2 }, { "MyAlarmPanicEnabled", true }
 				});
 
 			Assert.Equal("user", (string)Assert.Single(Get("api/MyAlarm?siteId=" + site))["Role"]);

@@ -1,25 +1,45 @@
-// Stand-in for the A28 SQL Server database: the stored procedures on the MyAlarm rows of the site
-// customers (table MyAlarmObjCust) that 015 MyAlarmDao calls for the MyAlarm access jobs.
+// Stand-in for the A28 SQL Server database: the stored procedures on the MyAlarm fields of the site
+// customers (table ObjCustomer) that 015 MyAlarmDao calls for the MyAlarm access jobs.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace QuariRo.Stubs.SqlServer
 {
 	public static partial class Procedures
 	{
-		private static readonly string[] MyAlarmObjCustColumns =
+		/// <summary>
+		/// The phone the customer has on the gateway: the stored one, else the customer's first phone.
+		/// </summary>
+		private static string MyAlarmPhone(Row customer)
 		{
-			"ObjCustGUID", "ObjCustID", "ObjectNumber", "ObjectGUID", "MyAlarmUserID",
-			"MobilePhone", "MyAlarmUserPhone", "MyAlarmUserRole", "MyAlarmPanicEnabled"
-		};
+			return (string)customer["MyAlarmUserPhone"] ?? (string)customer["ObjCustPhone1"] ?? "";
+		}
+
+		/// <summary>
+		/// The customers as MyAlarm users: ObjCustGUID is the customer's id, ObjectNumber its object's;
+		/// a customer MyAlarm never saw is unlinked, with no gateway id and no panic button.
+		/// </summary>
+		private static ResultSet MyAlarmUsers(Call c, IEnumerable<Row> customers)
+		{
+			var rs = new ResultSet();
+			foreach (var col in new[] { "ObjCustGUID:uniqueidentifier", "ObjCustID:int", "ObjectNumber:nvarchar", "ObjectGUID:uniqueidentifier",
+				"MyAlarmUserID:nvarchar", "MobilePhone:nvarchar", "MyAlarmUserPhone:nvarchar", "MyAlarmUserRole:int", "MyAlarmPanicEnabled:bit" })
+				rs.Columns.Add(new Column(col.Split(':')[0], col.Split(':')[1]));
+			rs.Rows.AddRange(customers.Select(r => new object[]
+			{
+				r["ObjCustomerGUID"], r["ObjCustID"], ObjectRow(c, r["ObjectGUID"])["ObjectNumber"], r["ObjectGUID"], r["MyAlarmUserID"] ?? "",
+				r["ObjCustPhone1"] ?? "", MyAlarmPhone(r), r["MyAlarmUserRole"] ?? 0, r["MyAlarmPanicEnabled"] ?? false
+			}));
+			return rs;
+		}
 
 		/// <summary>
 		/// [dbo].[ScApiGetMyAlarmObjCust] @ObjCustGUID, @UserName: the customer's row, or no row.
 		/// </summary>
 		public static void ScApiGetMyAlarmObjCust(Call c)
 		{
-			var t = c.Db["MyAlarmObjCust"];
-			c.Return(t.Select(t.Where("ObjCustGUID", c.Required("ObjCustGUID")), MyAlarmObjCustColumns));
+			c.Return(MyAlarmUsers(c, c.Db["ObjCustomer"].Where("ObjCustomerGUID", c.Required("ObjCustGUID"))));
 		}
 
 		/// <summary>
@@ -28,9 +48,7 @@ namespace QuariRo.Stubs.SqlServer
 		/// </summary>
 		public static void ScApiGetMyAlarmObjCustList(Call c)
 		{
-			var t = c.Db["MyAlarmObjCust"];
-			var rows = c["ObjectGUID"] == null ? t.All() : t.Where("ObjectGUID", c["ObjectGUID"]);
-			c.Return(t.Select(rows.OrderBy(r => (int)r["ObjCustID"]), MyAlarmObjCustColumns));
+			c.Return(MyAlarmUsers(c, Children(c, "ObjCustomer", "ObjCustID")));
 		}
 
 		/// <summary>
@@ -39,7 +57,7 @@ namespace QuariRo.Stubs.SqlServer
 		/// </summary>
 		public static void ScApiModifyMyAlarmObjCust(Call c)
 		{
-			var row = c.Db["MyAlarmObjCust"].Where("ObjCustGUID", c.Required("ObjCustGUID")).FirstOrDefault();
+			var row = c.Db["ObjCustomer"].Where("ObjCustomerGUID", c.Required("ObjCustGUID")).FirstOrDefault();
 			if (row == null)
 				throw new ProcedureException(string.Format("Customer {0} does not exist.", c["ObjCustGUID"]));
 			var role = Convert.ToInt32(c.Required("MyAlarmUserRole"));

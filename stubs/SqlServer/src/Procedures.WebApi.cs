@@ -1,7 +1,7 @@
 // Stand-in for the A28 SQL Server database: the stored procedures the Web API (015) calls, on the
 // tables Object, ObjPart, ObjZone, ObjCustomer, ObjExtField, CMLCommand, EventClass, UserAction,
 // MyAlarmEventClass, MyAlarmUserAction, ReceivedEvent, Alarm, AlarmAction, ObjScheduleInterval and
-// CheckPanic of a28.data (the customers' MyAlarm rows: MyAlarmObjCust, Procedures.MyAlarm.cs).
+// CheckPanic of a28.data (the customers' MyAlarm access: Procedures.MyAlarm.cs).
 // @UserName is accepted everywhere and not checked (no user rights here). Errors the caller checks
 // come back as a return code and, where the call has it, @ErrorMessage.
 using System;
@@ -449,13 +449,13 @@ namespace QuariRo.Stubs.SqlServer
 		#region MyAlarm
 
 		/// <summary>
-		/// [dbo].[ScApiGetMyAlarmObjectList]: the objects on which the phone is linked to MyAlarm.
+		/// [dbo].[ScApiGetMyAlarmObjectList]: the objects on which the phone is linked to MyAlarm, with the
+		/// customer (the MyAlarm users' columns; the caller reads ObjectGUID, ObjCustGUID, role and panic).
 		/// </summary>
 		public static void ScApiGetMyAlarmObjectList(Call c)
 		{
-			var t = c.Db["MyAlarmObjCust"];
-			var rows = t.All().Where(r => Convert.ToInt32(r["MyAlarmUserRole"]) != 0 && Database.Compare(r["MyAlarmUserPhone"], c["MyAlarmPhone"]) == 0);
-			c.Return(t.Select(rows, "ObjectGUID", "ObjCustGUID", "MyAlarmUserRole", "MyAlarmPanicEnabled"));
+			var rows = c.Db["ObjCustomer"].All().Where(r => Convert.ToInt32(r["MyAlarmUserRole"] ?? 0) != 0 && Database.Compare(MyAlarmPhone(r), c["MyAlarmPhone"]) == 0);
+			c.Return(MyAlarmUsers(c, rows));
 		}
 
 		/// <summary>
