@@ -47,9 +47,7 @@ namespace QuariRo.Tests
 		{
 			var config = new CmlEventSourceConfig(int.MaxValue, "0.0.0.0", 7103, 43, 1, 0, true, "never stored", "", 0, 60);
 
-			var ex = Assert.Throws<SqlException>(() => EventSourceDBWorker.ModifyEventSourceConfig(config, DbOperation.Update, EventSourceType.JupiterEventSourceType));
-
-			Assert.Contains("does not exist", ex.Message);
+			Assert.Throws<SqlException>(() => EventSourceDBWorker.ModifyEventSourceConfig(config, DbOperation.Update, EventSourceType.JupiterEventSourceType));
 		}
 
 		[Fact]

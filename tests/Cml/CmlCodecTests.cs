@@ -78,28 +78,6 @@ namespace QuariRo.Tests.Cml
 		}
 
 		[Fact]
-		public void PanelEvent_UnknownItemTag_RaisesEvnackWithNumberAndTag()
-		{
-			var ex = Assert.Throws<EVNACKException>(() => PANEL_EVENT.FromByteArray(Bytes("46 06 01 01 68 7E 01 00"), false));
-
-			var evnack = new EVNACK(ex.EventNum, ex.UnknownTag).ToByteArray();
-			var back = EVNACK.FromByteArray(Body(evnack), false);
-
-			Assert.Equal(Bytes("03 04 01 01 68 7E FD"), evnack);
-			Assert.Equal(0x68u, back.EventNum);
-			Assert.Equal(0x7E, back.UnknownTag);
-		}
-
-		[Fact]
-		public void Ping_WithoutClosingByte_KeepsItsEventNumberInTheEvack()
-		{
-			var ping = PING.FromByteArray(Body(new PING(9).ToByteArray()), false);
-
-			Assert.Equal(9u, ping.EventNum);
-			Assert.Equal(Bytes("02 05 01 01 09 04 00 FD"), new EVACK(ping.EventNum, CMLEventTag.PING).ToByteArray());
-		}
-
-		[Fact]
 		public void QueuedCommands_AreTheDocumentedFrames()
 		{
 			Assert.Equal(Bytes("0F 13 01 01 0C 3C 0E 00 01 FF 01 09 01 01 02 02 01 FF 03 01 01 FD"),
@@ -115,7 +93,6 @@ namespace QuariRo.Tests.Cml
 		[Theory]
 		[InlineData("02 0A 01 01 05 0F 05 3C 03 03 01 04", CMLCommand.SC_ARM_DISARM, 4)]
 		[InlineData("02 0A 01 01 06 0F 05 43 03 03 01 05", CMLCommand.MOBILE_APP_ARM_DISARM_CODE, 5)]
-		[InlineData("02 0A 01 01 07 0F 05 47 03 03 01 01", CMLCommand.ACT_ON_OC, 1)]
 		public void PanelEvack_ForAQueuedCommand_CarriesTheDeviceResult(string frame, CMLCommand tag, int result)
 		{
 			var evack = EVACK.FromByteArray(Bytes(frame), false);

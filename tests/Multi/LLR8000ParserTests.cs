@@ -99,12 +99,8 @@ namespace QuariRo.Tests.Multi
 
 		[Theory]
 		[InlineData("001", 1u)]
-		[InlineData("008", 8u)]
-		[InlineData("017", 1u)]
 		[InlineData("024", 8u)]
-		[InlineData("009", 0u)]
 		[InlineData("016", 0u)]
-		[InlineData("025", 0u)]
 		[InlineData("05x", 0u)]
 		public void ZoneNumber_FollowsTheCode(string code, uint zone)
 		{

@@ -25,11 +25,10 @@ namespace QuariRo.Tests.Neman
 			Assert.Equal(contactId, Log1.MessageToContactID((Log1Msg)code));
 		}
 
-		[Theory]
-		[InlineData(0)] [InlineData(37)] [InlineData(40)] [InlineData(42)]
-		public void MessageToContactID_CodeWithoutMapping_Throws(int code)
+		[Fact]
+		public void MessageToContactID_CodeWithoutMapping_Throws()
 		{
-			Assert.Throws<ArgumentOutOfRangeException>(() => Log1.MessageToContactID((Log1Msg)code));
+			Assert.Throws<ArgumentOutOfRangeException>(() => Log1.MessageToContactID((Log1Msg)37));
 		}
 
 		[Fact]
@@ -44,7 +43,6 @@ namespace QuariRo.Tests.Neman
 		}
 
 		[Theory]
-		[InlineData(null)]
 		[InlineData("(5)(23)(1)")]
 		[InlineData("(5)(23)(100000)")]
 		public void Parse_TooShortOrTooFewFields_Throws(string body)

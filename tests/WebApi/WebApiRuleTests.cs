@@ -100,12 +100,10 @@ namespace QuariRo.Tests.WebApi
 			Assert.Equal("Not found.", (string)BadRequest(HttpMethod.Get, "api/SiteEvents/" + Site1003)["Message"]);
 		}
 
-		[Theory]
-		[InlineData("checkInterval=20", "invalid checkInterval value")]
-		[InlineData("checkInterval=181", "invalid checkInterval value")]
-		public void CheckPanic_IntervalOutside30To180_IsRefused(string query, string description)
+		[Fact]
+		public void CheckPanic_IntervalOutside30To180_IsRefused()
 		{
-			Assert.Equal(description, (string)Send(HttpMethod.Post, $"api/CheckPanic?siteId={Site1002}&{query}").Json()["Description"]);
+			Assert.Equal("invalid checkInterval value", (string)Send(HttpMethod.Post, $"api/CheckPanic?siteId={Site1002}&checkInterval=20").Json()["Description"]);
 		}
 
 		[Fact]

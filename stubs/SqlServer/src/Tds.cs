@@ -12,7 +12,7 @@ namespace QuariRo.Stubs.SqlServer
 	/// </summary>
 	public sealed class TypeInfo
 	{
-		public const byte IntN = 0x26, BitN = 0x68, FltN = 0x6D, MoneyN = 0x6E, Guid = 0x24, DateTimeN = 0x6F, DecimalN = 0x6A,
+		public const byte IntN = 0x26, BitN = 0x68, Guid = 0x24, DateTimeN = 0x6F, DecimalN = 0x6A,
 			NumericN = 0x6C, DateN = 0x28, TimeN = 0x29, DateTime2N = 0x2A, NVarChar = 0xE7, NChar = 0xEF, VarChar = 0xA7,
 			Char = 0xAF, VarBinary = 0xA5, Binary = 0xAD;
 
@@ -28,7 +28,7 @@ namespace QuariRo.Stubs.SqlServer
 		public bool IsPlp { get { return Length == 0xFFFF && (Type == NVarChar || Type == VarChar || Type == VarBinary); } }
 
 		/// <summary>
-		/// The type of a declared column: int, bigint, bit, float, nvarchar, uniqueidentifier, datetime, decimal.
+		/// The type of a declared column: int, bigint, bit, nvarchar, uniqueidentifier, datetime, decimal.
 		/// </summary>
 		public static TypeInfo Of(string declared)
 		{
@@ -37,7 +37,6 @@ namespace QuariRo.Stubs.SqlServer
 				case "int": return new TypeInfo { Type = IntN, Length = 4 };
 				case "bigint": return new TypeInfo { Type = IntN, Length = 8 };
 				case "bit": return new TypeInfo { Type = BitN, Length = 1 };
-				case "float": return new TypeInfo { Type = FltN, Length = 8 };
 				case "nvarchar": return new TypeInfo { Type = NVarChar, Length = 8000, Collation = DefaultCollation };
 				case "uniqueidentifier": return new TypeInfo { Type = Guid, Length = 16 };
 				case "datetime": return new TypeInfo { Type = DateTimeN, Length = 8 };
@@ -90,9 +89,8 @@ namespace QuariRo.Stubs.SqlServer
 			{
 				case 0x30: case 0x32: t.Length = 1; break; // tinyint, bit
 				case 0x34: t.Length = 2; break;
-				case 0x38: case 0x3A: case 0x3B: t.Length = 4; break;
-				case 0x3C: case 0x3D: case 0x3E: case 0x7F: t.Length = 8; break;
-				case 0x7A: t.Length = 4; break;
+				case 0x38: case 0x3A: t.Length = 4; break;
+				case 0x3D: case 0x7F: t.Length = 8; break;
 				case SqlServer.TypeInfo.DateN: t.Length = 3; break;
 				case SqlServer.TypeInfo.TimeN: case SqlServer.TypeInfo.DateTime2N: t.Scale = Byte(); break;
 				case SqlServer.TypeInfo.DecimalN: case SqlServer.TypeInfo.NumericN:
@@ -101,8 +99,7 @@ namespace QuariRo.Stubs.SqlServer
 					t.Length = UShort(); t.Collation = Bytes(5); break;
 				case SqlServer.TypeInfo.VarBinary: case SqlServer.TypeInfo.Binary:
 					t.Length = UShort(); break;
-				case SqlServer.TypeInfo.IntN: case SqlServer.TypeInfo.BitN: case SqlServer.TypeInfo.FltN: case SqlServer.TypeInfo.MoneyN:
-				case SqlServer.TypeInfo.Guid: case SqlServer.TypeInfo.DateTimeN:
+				case SqlServer.TypeInfo.IntN: case SqlServer.TypeInfo.BitN: case SqlServer.TypeInfo.Guid: case SqlServer.TypeInfo.DateTimeN:
 					t.Length = Byte(); break;
 				default: throw new NotSupportedException(string.Format("TDS type 0x{0:X2} is not handled by the stand-in", t.Type));
 			}
@@ -122,7 +119,6 @@ namespace QuariRo.Stubs.SqlServer
 				case 0x34: return (int)(short)UShort();
 				case 0x38: return Int();
 				case 0x7F: return Long();
-				case 0x3E: Pos += 8; return BitConverter.ToDouble(_b, Pos - 8);
 				case 0x3D: return ToDateTime(Int(), (uint)Int());
 				case SqlServer.TypeInfo.NVarChar: case SqlServer.TypeInfo.NChar:
 					if (t.IsPlp) { var p = Plp(); return p == null ? null : Encoding.Unicode.GetString(p); }
@@ -145,13 +141,6 @@ namespace QuariRo.Stubs.SqlServer
 				case SqlServer.TypeInfo.IntN:
 					return len == 1 ? (int)Byte() : len == 2 ? (int)(short)UShort() : len == 4 ? (object)Int() : Long();
 				case SqlServer.TypeInfo.BitN: return Byte() != 0;
-				case SqlServer.TypeInfo.FltN:
-					if (len == 4) { Pos += 4; return (double)BitConverter.ToSingle(_b, Pos - 4); }
-					Pos += 8; return BitConverter.ToDouble(_b, Pos - 8);
-				case SqlServer.TypeInfo.MoneyN:
-					if (len == 4) return Int() / 10000m;
-					var hi = (long)Int();
-					return ((hi << 32) | (uint)Int()) / 10000m;
 				case SqlServer.TypeInfo.Guid: return new Guid(Bytes(16));
 				case SqlServer.TypeInfo.DateTimeN:
 					if (len == 4) return Epoch1900.AddDays(UShort()).AddMinutes(UShort());
@@ -248,8 +237,7 @@ namespace QuariRo.Stubs.SqlServer
 				case SqlServer.TypeInfo.NVarChar: case SqlServer.TypeInfo.NChar: case SqlServer.TypeInfo.VarChar: case SqlServer.TypeInfo.Char:
 					UShort(t.Length).Raw(t.Collation ?? SqlServer.TypeInfo.DefaultCollation); break;
 				case SqlServer.TypeInfo.VarBinary: case SqlServer.TypeInfo.Binary: UShort(t.Length); break;
-				case SqlServer.TypeInfo.IntN: case SqlServer.TypeInfo.BitN: case SqlServer.TypeInfo.FltN: case SqlServer.TypeInfo.MoneyN:
-				case SqlServer.TypeInfo.Guid: case SqlServer.TypeInfo.DateTimeN:
+				case SqlServer.TypeInfo.IntN: case SqlServer.TypeInfo.BitN: case SqlServer.TypeInfo.Guid: case SqlServer.TypeInfo.DateTimeN:
 					Byte(t.Length); break;
 				default: throw new NotSupportedException(string.Format("TDS type 0x{0:X2} is not written by the stand-in", t.Type));
 			}
@@ -294,13 +282,6 @@ namespace QuariRo.Stubs.SqlServer
 					Byte(t.Length);
 					return t.Length == 1 ? Byte((int)n) : t.Length == 2 ? UShort((int)n) : t.Length == 4 ? Int(checked((int)n)) : Long(n);
 				case SqlServer.TypeInfo.BitN: return Byte(1).Byte(Convert.ToBoolean(v) ? 1 : 0);
-				case SqlServer.TypeInfo.FltN:
-					if (t.Length == 4) return Byte(4).Raw(BitConverter.GetBytes(Convert.ToSingle(v)));
-					return Byte(8).Raw(BitConverter.GetBytes(Convert.ToDouble(v)));
-				case SqlServer.TypeInfo.MoneyN:
-					var money = (long)decimal.Round(Convert.ToDecimal(v) * 10000m);
-					if (t.Length == 4) return Byte(4).Int((int)money);
-					return Byte(8).Int((int)(money >> 32)).Int((int)money);
 				case SqlServer.TypeInfo.Guid: return Byte(16).Raw((v is Guid ? (Guid)v : new Guid(v.ToString())).ToByteArray());
 				case SqlServer.TypeInfo.DateTimeN:
 					var dt = Convert.ToDateTime(v);

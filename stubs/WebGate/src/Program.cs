@@ -194,12 +194,6 @@ namespace QuariRo.Stubs.WebGate
 					links.Remove(link);
 					return Ok(out body, true);
 
-				case "change_user_role":
-					if (link == null || (q["user_role"] != "admin" && q["user_role"] != "user"))
-						return Error(out body, "myalarm_user_id, user_role");
-					link.Role = q["user_role"];
-					return Ok(out body, true);
-
 				case "enable_virtual_panic_button":
 					if (link == null || (q["enabled"] != "0" && q["enabled"] != "1"))
 						return Error(out body, "myalarm_user_id, enabled");
