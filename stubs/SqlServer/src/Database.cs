@@ -37,7 +37,6 @@ namespace QuariRo.Stubs.SqlServer
 				case "int": return System.Convert.ToInt32(v, inv);
 				case "bigint": return System.Convert.ToInt64(v, inv);
 				case "bit": return v is string ? (string)v == "1" || string.Equals((string)v, "true", StringComparison.OrdinalIgnoreCase) : System.Convert.ToBoolean(v, inv);
-				case "float": return System.Convert.ToDouble(v, inv);
 				case "nvarchar": return System.Convert.ToString(v, inv);
 				case "uniqueidentifier": return v is Guid ? v : new Guid(v.ToString());
 				case "datetime": return System.Convert.ToDateTime(v, inv);
