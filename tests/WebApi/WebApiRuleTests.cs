@@ -60,9 +60,10 @@ namespace QuariRo.Tests.WebApi
 		}
 
 		[Fact]
-		public void OtherExceptions_Are500()
+		public void SiteWithNegativeContractPrice_Is400()
 		{
-			Assert.Equal(HttpStatusCode.InternalServerError, Send(HttpMethod.Post, "api/Sites", "{\"Name\":\"Debtor\",\"ContractPrice\":-1}").StatusCode);
+			Assert.Contains("отрицательным", (string)BadRequest(HttpMethod.Post, "api/Sites", "{\"Name\":\"Debtor\",\"ContractPrice\":-1}")["Message"]);
+			BadRequest(HttpMethod.Put, "api/Sites/" + Site1002, "{\"Name\":\"Debtor\",\"ContractPrice\":-1}");
 		}
 
 		[Fact]

@@ -60,8 +60,8 @@ namespace QuariRo.WebApi.Controllers
             // quietly reset to -1 rather than rejected.
             CheckDebtInformLevel(data);
 
-            // A negative monthly contract price throws InvalidOperationException, which is not an
-            // IValidationError, so the filter does not turn it into a 400.
+            // A negative monthly contract price throws BadRequestException, which the filter turns
+            // into a 400.
             ValidateSecurityObjectBaseData(data);
 
             var id = await _dao.Create(data, null, userName);
@@ -102,7 +102,7 @@ namespace QuariRo.WebApi.Controllers
         {
             if (data.ContractPrice < 0)
             {
-                throw new InvalidOperationException("Ежемесячный платёж по договору не может быть отрицательным.");
+                throw new BadRequestException("Ежемесячный платёж по договору не может быть отрицательным.");
             }
         }
 
