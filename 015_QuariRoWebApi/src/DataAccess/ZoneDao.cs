@@ -17,7 +17,7 @@ namespace QuariRo.WebApi.DataAccess
             {
                 Id = r.GetValue(cols.GetFieldIndex("ObjZoneGUID")).ToString(),
                 ZoneEquip = r.GetValue(cols.GetFieldIndex("ZoneEquip")).ToString(),
-                ZoneDesc = DbHelper.GetNullableString(r, cols.GetFieldIndex("EventDesc")),
+                ZoneDesc = DbHelper.GetNullableString(r, cols.GetFieldIndex("ZoneDesc")),
                 ZoneNumber = DbHelper.GetNullableInt32(r, cols.GetFieldIndex("ZoneNumber"))
             };
         }

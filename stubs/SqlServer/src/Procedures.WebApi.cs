@@ -277,14 +277,9 @@ namespace QuariRo.Stubs.SqlServer
 			ModifyChild(c, "ObjPart", "ObjPartGUID", PartFields, "PartNumber", "Part");
 		}
 
-		/// <summary>
-		/// Zone rows; the description goes out as EventDesc, the column ZoneDao reads.
-		/// </summary>
 		private static ResultSet Zones(Call c, IEnumerable<Row> rows)
 		{
-			var rs = c.Db["ObjZone"].Select(rows, "ObjZoneGUID", "ZoneEquip", "ZoneDesc", "ZoneNumber");
-			rs.Columns[2] = new Column("EventDesc", "nvarchar");
-			return rs;
+			return c.Db["ObjZone"].Select(rows, "ObjZoneGUID", "ZoneEquip", "ZoneDesc", "ZoneNumber");
 		}
 
 		public static void ScApiGetObjZoneList(Call c)
