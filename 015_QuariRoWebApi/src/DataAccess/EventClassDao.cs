@@ -13,13 +13,14 @@ namespace QuariRo.WebApi.DataAccess
     public class EventClassDao : ScApiDaoBase
     {
         /// <summary>
-        /// userName is accepted but is not passed to the procedure.
+        /// userName is passed to the procedure as @UserName.
         /// </summary>
         public async Task< List<EventClassModel>> GetList(string userName)
         {
             // emptyIsNotFound is false, so an empty result is a valid empty list.
             using (var helper = new SqlCommandHelper(CommandType.StoredProcedure, "ScApiGetEventClassList", Log, emptyIsNotFound: false))
             {
+                helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
                 var result = await helper.GetList((cols, r) => new EventClassModel(cols, r));
                 return result;
             }

@@ -11,10 +11,9 @@ namespace QuariRo.WebApi.DataAccess
     {
         public async Task<List<UserActionModel>> GetList(string userName)
         {
-            // The userName argument is never sent to the procedure, so every caller gets the same
-            // list.
             using(var helper = new SqlCommandHelper(CommandType.StoredProcedure, "ScApiGetUserActionList", Log, false))
             {
+                helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
                 return await helper.GetList((cols, r) => new UserActionModel(cols, r));
             }
         }
