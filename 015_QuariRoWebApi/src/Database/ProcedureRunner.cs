@@ -15,13 +15,12 @@ namespace QuariRo.WebApi.Database
     }
 
     /// <summary>
-    /// Parameters has no setter and no initializer, so it stays null unless set from inside the
-    /// class.
+    /// Parameters has no setter; it starts as an empty list that callers add to.
     /// </summary>
     public class SpInfo
     {
         public string Name { get; set; }
-        public List<SqlParameter> Parameters { get; }
+        public List<SqlParameter> Parameters { get; } = new List<SqlParameter>();
     }
 
 
