@@ -43,14 +43,17 @@ namespace QuariRo.WebApi.WebGate
 			// rule that any status but 200 throws.
 			if (response.StatusCode == HttpStatusCode.Forbidden)
 			{
+				response.Dispose();
 				throw new HttpException((int)HttpStatusCode.Forbidden, "No connection to Cloud. Please, restart Security Center.");
 			}
 			else if (response.StatusCode != HttpStatusCode.OK)
 			{
+				response.Dispose();
 				throw new HttpException((int)response.StatusCode, "Unhandled Application Exception.");
 			}
 
 			string resp = await response.Content.ReadAsStringAsync();
+			response.Dispose();
 			TResponse r = new JavaScriptSerializer().Deserialize<TResponse>(resp);
 			return r;
 		}
@@ -83,10 +86,12 @@ namespace QuariRo.WebApi.WebGate
 
 			if (response.StatusCode == HttpStatusCode.Forbidden)
 			{
+				response.Dispose();
 				throw new HttpException((int)HttpStatusCode.Forbidden, "No connection to Cloud. Please, restart Security Center.");
 			}
 			else if (response.StatusCode != HttpStatusCode.OK)
 			{
+				response.Dispose();
 				throw new HttpException((int)response.StatusCode, "Unhandled Application Exception.");
 			}
 
