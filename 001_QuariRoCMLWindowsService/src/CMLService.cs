@@ -360,37 +360,44 @@ namespace QuariRo.CML.WindowsService
 
         private void CheckDisconnectedDevice()
         {
-            try
+            // оба фильтра меняют и таймер, и сетевые потоки: доступ к ним под одной блокировкой
+            lock (m_DisconnectedDevices)
             {
-                foreach (var item in m_DisconnectedDevices)
+                try
                 {
-                    if ((DateTime.Now - item.Value).TotalSeconds > m_DisconnectFilterInterval)
+                    foreach (var item in m_DisconnectedDevices)
                     {
-                        SendObjectSysEventToEventManager("ZZWF", item.Key, item.Value);
-                        m_DisconnectedDevices.Remove(item.Key);
-                        logger.Info("CheckDisconnectedDevice: Объект {0} удален из фильтра переподключений", item.Key);
-                        return;
+                        if ((DateTime.Now - item.Value).TotalSeconds > m_DisconnectFilterInterval)
+                        {
+                            SendObjectSysEventToEventManager("ZZWF", item.Key, item.Value);
+                            m_DisconnectedDevices.Remove(item.Key);
+                            logger.Info("CheckDisconnectedDevice: Объект {0} удален из фильтра переподключений", item.Key);
+                            return;
+                        }
                     }
                 }
+                catch { }
             }
-            catch { }
         }
 
         private void CheckReconnectedDevice()
         {
-            try
+            lock (m_DisconnectedDevices)
             {
-                foreach (var item in m_ReconnectedDevices)
+                try
                 {
-                    if ((DateTime.Now - item.Value).TotalSeconds > m_ReconnectFilterInterval)
+                    foreach (var item in m_ReconnectedDevices)
                     {
-                        m_ReconnectedDevices.Remove(item.Key);
-                        logger.Info("CheckReconnectedDevice: Объект {0} удален из фильтра повторных подключений", item.Key);
-                        return;
+                        if ((DateTime.Now - item.Value).TotalSeconds > m_ReconnectFilterInterval)
+                        {
+                            m_ReconnectedDevices.Remove(item.Key);
+                            logger.Info("CheckReconnectedDevice: Объект {0} удален из фильтра повторных подключений", item.Key);
+                            return;
+                        }
                     }
                 }
+                catch { }
             }
-            catch { }
         }
 
         private void CloseExistingDeviceConnection(ConnectedDevice newDevice, string sID)
@@ -420,51 +427,60 @@ namespace QuariRo.CML.WindowsService
 
         private void DeviceConnected(uint objectNumber)
         {
-            DateTime disconnectTime;
-            if (!m_DisconnectedDevices.TryGetValue(objectNumber, out disconnectTime))
+            lock (m_DisconnectedDevices)
             {
-                SendObjectSysEventToEventManager("ZZWE", objectNumber, DateTime.Now);
-                return;
-            }
-            if ((DateTime.Now - disconnectTime).TotalSeconds > m_DisconnectFilterInterval)
-            {
-                SendObjectSysEventToEventManager("ZZWF", objectNumber, disconnectTime);
-                SendObjectSysEventToEventManager("ZZWE", objectNumber, DateTime.Now);
-            }
-            m_DisconnectedDevices.Remove(objectNumber);
-            logger.Info("DeviceConnected: Объект {0} удален из фильтра переподключений", objectNumber);
-        }
-        private void DeviceDisconnected(uint objectNumber)
-        {
-            if (m_ReconnectedDevices.ContainsKey(objectNumber))
-            {
-                m_ReconnectedDevices.Remove(objectNumber);
-                logger.Info("DeviceDisconnected: Объект {0} удален из фильтра повторных подключений", objectNumber);
-                return;
-            }
-            DateTime disconnectTime;
-            if (m_DisconnectedDevices.TryGetValue(objectNumber, out disconnectTime))
-            {
+                DateTime disconnectTime;
+                if (!m_DisconnectedDevices.TryGetValue(objectNumber, out disconnectTime))
+                {
+                    SendObjectSysEventToEventManager("ZZWE", objectNumber, DateTime.Now);
+                    return;
+                }
                 if ((DateTime.Now - disconnectTime).TotalSeconds > m_DisconnectFilterInterval)
                 {
                     SendObjectSysEventToEventManager("ZZWF", objectNumber, disconnectTime);
-                    m_DisconnectedDevices.Remove(objectNumber);
-                    logger.Info("DeviceDisconnected: Объект {0} удален из фильтра переподключений", objectNumber);
+                    SendObjectSysEventToEventManager("ZZWE", objectNumber, DateTime.Now);
                 }
-                return;
+                m_DisconnectedDevices.Remove(objectNumber);
+                logger.Info("DeviceConnected: Объект {0} удален из фильтра переподключений", objectNumber);
             }
-            m_DisconnectedDevices.Add(objectNumber, DateTime.Now);
-            logger.Info("DeviceDisconnected: Объект {0} добавлен в фильтр переподключений", objectNumber);
+        }
+        private void DeviceDisconnected(uint objectNumber)
+        {
+            lock (m_DisconnectedDevices)
+            {
+                if (m_ReconnectedDevices.ContainsKey(objectNumber))
+                {
+                    m_ReconnectedDevices.Remove(objectNumber);
+                    logger.Info("DeviceDisconnected: Объект {0} удален из фильтра повторных подключений", objectNumber);
+                    return;
+                }
+                DateTime disconnectTime;
+                if (m_DisconnectedDevices.TryGetValue(objectNumber, out disconnectTime))
+                {
+                    if ((DateTime.Now - disconnectTime).TotalSeconds > m_DisconnectFilterInterval)
+                    {
+                        SendObjectSysEventToEventManager("ZZWF", objectNumber, disconnectTime);
+                        m_DisconnectedDevices.Remove(objectNumber);
+                        logger.Info("DeviceDisconnected: Объект {0} удален из фильтра переподключений", objectNumber);
+                    }
+                    return;
+                }
+                m_DisconnectedDevices.Add(objectNumber, DateTime.Now);
+                logger.Info("DeviceDisconnected: Объект {0} добавлен в фильтр переподключений", objectNumber);
+            }
         }
         private void DeviceReconnected(uint objectNumber)
         {
-            if (m_ReconnectedDevices.ContainsKey(objectNumber))
+            lock (m_DisconnectedDevices)
             {
-                m_ReconnectedDevices.Remove(objectNumber);
-                logger.Info("DeviceReconnected: Объект {0} удален из фильтра повторных подключений", objectNumber);
+                if (m_ReconnectedDevices.ContainsKey(objectNumber))
+                {
+                    m_ReconnectedDevices.Remove(objectNumber);
+                    logger.Info("DeviceReconnected: Объект {0} удален из фильтра повторных подключений", objectNumber);
+                }
+                m_ReconnectedDevices.Add(objectNumber, DateTime.Now);
+                logger.Info("DeviceReconnected: Объект {0} добавлен в фильтр повторных подключений", objectNumber);
             }
-            m_ReconnectedDevices.Add(objectNumber, DateTime.Now);
-            logger.Info("DeviceReconnected: Объект {0} добавлен в фильтр повторных подключений", objectNumber);
         }
         private void OnEventSourceConnectedDeviceClosed(object sender, ConnectedDeviceEventArgs e)
         {
@@ -1088,6 +1104,8 @@ namespace QuariRo.CML.WindowsService
                             {
                                 logger.Error("CreateCMLServers: Интерфейс {0} больше не доступен", config.Host);
                                 AnyBind = true;
+                                // на 0.0.0.0 порт занят любым другим источником с тем же портом
+                                Needcreate = (configEventSources.Count(w => (w.Port == config.Port) && (w.EventSourceId != config.EventSourceId)) == 0);
                             }
                             else
                             {
@@ -1105,7 +1123,7 @@ namespace QuariRo.CML.WindowsService
                                     eventSource = new CMLEventSource(
                                         new CmlEventSourceConfig("0.0.0.0", config.Port, config.InternalNumber, config.ChannelNum, 
                                         config.ObjectNumberShift, config.Enabled, config.Name, config.Description,
-                                        config.CryptoMethod));
+                                        config.CryptoMethod) { PingInterval = config.PingInterval, ChannelType = config.ChannelType });
                                 }
                                 else
                                 {

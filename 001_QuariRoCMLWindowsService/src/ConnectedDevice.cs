@@ -133,8 +133,8 @@ namespace QuariRo.CML.WindowsService
         /// </summary>
         public bool IsInactive
         {
-            // Reads the activity time without the lock that the LastActivity property uses.
-            get { return (int) (DateTime.Now - _lastActivityDateTime).TotalSeconds > _pingPeriodInSec; }
+            // Reads the activity time under the lock that the LastActivity property uses.
+            get { lock (_locker) { return (int) (DateTime.Now - _lastActivityDateTime).TotalSeconds > _pingPeriodInSec; } }
         }
 
         public DateTime LastActivity

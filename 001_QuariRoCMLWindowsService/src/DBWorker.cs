@@ -39,7 +39,7 @@ namespace QuariRo.CML.WindowsService
                 // once execution has finished.
                 DBCon.Close();
 
-                if (command.Parameters["checkResult"].Value != null)
+                if (command.Parameters["checkResult"].Value is int)
                     return (int)command.Parameters["checkResult"].Value;
             }
 
@@ -67,7 +67,7 @@ namespace QuariRo.CML.WindowsService
                 command.ExecuteNonQuery();
                 DBCon.Close();
                 
-                if (command.Parameters["checkResult"].Value != null)
+                if (command.Parameters["checkResult"].Value is int)
                     return (int)command.Parameters["checkResult"].Value;
             }
 
@@ -100,7 +100,7 @@ namespace QuariRo.CML.WindowsService
                     if (DBCon.State != ConnectionState.Open) DBCon.Open();
                     objectCommand.ExecuteNonQuery();
 
-                    if (objectCommand.Parameters["ObjectId"].Value != null)
+                    if (objectCommand.Parameters["ObjectId"].Value is int)
                         ObjectId = (int)objectCommand.Parameters["ObjectId"].Value;
                 }
 
@@ -158,7 +158,7 @@ namespace QuariRo.CML.WindowsService
                  command.ExecuteNonQuery();
                  DBCon.Close();
                  
-                 if (command.Parameters["ObjectNumber"].Value != null)
+                 if (command.Parameters["ObjectNumber"].Value is int)
                      ObjectNumber = (int)command.Parameters["ObjectNumber"].Value;
              }
         }

@@ -230,6 +230,10 @@ namespace QuariRo.CML.WindowsService
                     }
                     catch
                     {
+                        // The receive of a socket that Disconnect already closed (a later
+                        // Connect may have made a new one): the current socket stays as it is.
+                        if (sock != m_sock)
+                            return;
                         Disconnect();
                         if (OnEvManNetworkDisconnected != null)
                             OnEvManNetworkDisconnected(new EventArgs());

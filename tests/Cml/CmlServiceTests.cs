@@ -20,7 +20,8 @@ namespace QuariRo.Tests.Cml
 	/// <summary>
 	/// The CML service started as `-console` starts it (OnStart), reading its source from the A28
 	/// stand-in and its event manager from the ini; the CML source listens on a free port and asks
-	/// for a PING every 30 s.
+	/// for a PING every 30 s. A second CML source names an address this machine lacks, so the
+	/// service puts it on 0.0.0.0 (its row is gone again once OnStart has read it).
 	/// </summary>
 	public sealed class CmlServiceFixture : IDisposable
 	{
@@ -28,22 +29,29 @@ namespace QuariRo.Tests.Cml
 		public readonly CMLService Service = new CMLService();
 		public readonly Database Db;
 		public readonly int Port;
+		public readonly int FallbackPort;
 
 		public CmlServiceFixture()
 		{
 			Db = A28StandIn.Start().Database;
 			Port = A28StandIn.FreePort();
+			FallbackPort = A28StandIn.FreePort();
+			Row fallback;
 			lock (Db)
 			{
 				var source = Db["EventSource"].Where("EventSourceGUID", new Guid("C814715A-A83B-4AB4-B181-8E517DA02F7C")).First();
 				source["Params"] = "InternalNumber=9000;CommChannelNum=1;ObjNumShift=0;Host=0.0.0.0;Port=" + Port + ";ChannelType=5;CryptoMethod=1;PingInterval=30";
 				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3001" }, { "EventTemplateName", "Default" } });
 				Db["Object"].Insert(new Dictionary<string, object> { { "ObjectGUID", Guid.NewGuid() }, { "ObjectNumber", "3002" }, { "EventTemplateName", "Default" }, { "TransmitterID", "0000000000000000000C3002" } });
+				fallback = Db["EventSource"].Insert(new Dictionary<string, object> { { "EventSourceGUID", source["EventSourceGUID"] }, { "Name", "CML gone" }, { "Enabled", true },
+					{ "Params", "InternalNumber=9004;CommChannelNum=1;ObjNumShift=0;Host=192.0.2.1;Port=" + FallbackPort + ";ChannelType=5;CryptoMethod=1;PingInterval=30" } });
 			}
 			AndromedaIniFile.Instance.GetIniFile().IniWriteValue("EvMan", "Port", EvMan.Port.ToString());
 			A28StandIn.Run(Service, "OnStart");
 			// the service connects to the event manager and opens its port while OnStart returns
 			System.Threading.Thread.Sleep(1500);
+			lock (Db)
+				Db["EventSource"].Delete(fallback);
 		}
 
 		public int DisconnectFilter
@@ -266,7 +274,9 @@ namespace QuariRo.Tests.Cml
 		[Theory]
 		[InlineData(2108u, 60, "partNumber=2;arm=1", 4, "ZZUJ002000")]
 		[InlineData(2110u, 67, "partNumber=1;arm=0;code=1234", 4, "ZZUK001000")]
-		[InlineData(2111u, 67, "partNumber=1;arm=0;code=1234", 5, "ZZUI")]
+		[InlineData(2111u, 67, "partNumber=1;arm=0;code=1234", 5, "ZZUK001000")]
+		[InlineData(2112u, 67, "partNumber=1;arm=1;code=1234", 3, "ZZUJ001000")]
+		[InlineData(2113u, 60, "partNumber=2;arm=1;", 4, "ZZUJ002000")]
 		public void ArmResult_DecidesTheReportedEvent(uint account, int tag, string param, byte result, string code)
 		{
 			var idc = "0000000000000000000D" + account;
@@ -283,6 +293,13 @@ namespace QuariRo.Tests.Cml
 					System.Threading.Thread.Sleep(100);
 				Assert.Equal(result, DBWorker.CMLCommandInfo(record).CommandResult);
 			}
+		}
+
+		[Fact]
+		public void SourceOnAMissingAddress_ListensOnAllInterfaces()
+		{
+			using (var panel = new TestPanel(_f.FallbackPort))
+				Assert.NotNull(panel.Login(2114, "0000000000000000000D2114"));
 		}
 
 		[Fact]

@@ -59,14 +59,15 @@ namespace QuariRo.CML.WindowsService.Controllers
 
         /// <summary>
         /// Turns "key=value;key=value" into a dictionary with lower-cased keys, so
-        /// "Arm=1;PartNumber=2" gives arm → "1" and partnumber → "2". A pair without '=', a null or
-        /// empty string, or a repeated key throws. Text after a second '=' in a pair is dropped.
+        /// "Arm=1;PartNumber=2" gives arm → "1" and partnumber → "2". Empty pairs (an empty string, a
+        /// trailing ';') are skipped. A pair without '=', a null string, or a repeated key throws.
+        /// Text after a second '=' in a pair is dropped.
         /// </summary>
         protected Dictionary<string, string> GetParameters(string paramString)
         {
             try
             {
-                return paramString.Split(';').Select(a => a.Split('=')).ToDictionary(a => a[0].ToLower(), b => b[1]);
+                return paramString.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(a => a.Split('=')).ToDictionary(a => a[0].ToLower(), b => b[1]);
             }
             catch (Exception ex)
             {

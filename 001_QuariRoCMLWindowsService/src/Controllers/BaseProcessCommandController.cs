@@ -23,7 +23,7 @@ namespace QuariRo.CML.WindowsService.Controllers
 
         protected CMDCommandModel Command { get; private set; }
 
-        private static List<SendMethodInfo> Methods;
+        private List<SendMethodInfo> Methods;
 
         #endregion
 
@@ -34,10 +34,9 @@ namespace QuariRo.CML.WindowsService.Controllers
 
             if (Methods == null)
             {
-                // The list is static, so it is built once from the type of the first instance
-                // constructed and shared by every later instance. Only public instance methods
-                // that carry EvackAttribute directly are kept. Their parameters are cached here
-                // for binding.
+                // The list is built from this instance's own type, so each derived controller
+                // finds its own handlers. Only public instance methods that carry EvackAttribute
+                // directly are kept. Their parameters are cached here for binding.
                 Methods = this.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).Select(a => new SendMethodInfo { Attribute = a.GetCustomAttributes(typeof(EvackAttribute), false).FirstOrDefault() as EvackAttribute, Method = a, Parameters = a.GetParameters() }).Where(a => a.Attribute != null).ToList();
             }
         }

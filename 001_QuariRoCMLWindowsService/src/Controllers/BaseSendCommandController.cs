@@ -24,7 +24,7 @@ namespace QuariRo.CML.WindowsService.Controllers
         /// <summary>
         /// List of broker's methods.
         /// </summary>
-        private static List<SendMethodInfo> Methods;
+        private List<SendMethodInfo> Methods;
 
         /// <summary>
         /// Ctor.
@@ -34,9 +34,8 @@ namespace QuariRo.CML.WindowsService.Controllers
         /// <param name="logger">Logger.</param>
         protected BaseSendCommandController(CMLServer server, ConnectedDevice device, ILogger logger) : base(server, device, logger)
         {
-            // The method list is static, so it is built from the first concrete type constructed
-            // and shared by every later instance; only public instance methods carrying the
-            // attribute are kept.
+            // The method list is built from this instance's own concrete type; only public
+            // instance methods carrying the attribute are kept.
             if (Methods == null)
                 Methods = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Select(a => new SendMethodInfo {Attribute = (EvackAttribute) a.GetCustomAttributes(typeof (EvackAttribute), false).FirstOrDefault(), Method = a, Parameters = a.GetParameters()}).Where(a => a.Attribute != null).ToList();
         }

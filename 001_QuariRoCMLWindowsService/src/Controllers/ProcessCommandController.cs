@@ -107,8 +107,9 @@ namespace QuariRo.CML.WindowsService.Controllers
                     }
                     
                     break;
-                // AlreadyDisarmed, InvalidCode and CodeIsDisabled raise the same events as
-                // Success, chosen only by the requested arm value.
+                // AlreadyDisarmed raises the same events as Success; InvalidCode and
+                // CodeIsDisabled, where the panel refused, the per-partition events of
+                // IncorrectState. Each is chosen only by the requested arm value.
                 case SCArmDisarmEnum.AlreadyDisarmed:
                     if (arm == 1)
                     {
@@ -123,21 +124,21 @@ namespace QuariRo.CML.WindowsService.Controllers
                 case SCArmDisarmEnum.InvalidCode:
                     if (arm == 1)
                     {
-                        this.SendSystemEvent(CommandSystemEventEnum.ZZUH);
+                        this.SendEvent(CommandSystemEventEnum.ZZUJ, partNumber);
                     }
                     else if (arm == 0)
                     {
-                        this.SendSystemEvent(CommandSystemEventEnum.ZZUI);
+                        this.SendEvent(CommandSystemEventEnum.ZZUK, partNumber);
                     }
                     break;
                 case SCArmDisarmEnum.CodeIsDisabled:
                     if (arm == 1)
                     {
-                        this.SendSystemEvent(CommandSystemEventEnum.ZZUH);
+                        this.SendEvent(CommandSystemEventEnum.ZZUJ, partNumber);
                     }
                     else if (arm == 0)
                     {
-                        this.SendSystemEvent(CommandSystemEventEnum.ZZUI);
+                        this.SendEvent(CommandSystemEventEnum.ZZUK, partNumber);
                     }
                     break;
             }
