@@ -214,6 +214,11 @@ namespace QuariRo.CML.Network
                     m_received = new List<byte>();
                     IPEndPoint remoteEndPoint = new IPEndPoint(A, m_port);
 
+                    // закрытый сокет (Disconnect, неудачное подключение) снова не подключить: каждый раз новый
+                    if (m_sock != null)
+                        m_sock.Close();
+                    m_sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+
                     // Регистрация асинхронного подключения
                     m_sock.Blocking = false;
                     m_sock.BeginConnect(remoteEndPoint, OnConnect, m_sock);
@@ -238,15 +243,14 @@ namespace QuariRo.CML.Network
                     m_cryptSet = false;
                 }
             }
+            // шифраторы остаются для следующего подключения: ключ сессии инициализирует их заново
             if (m_encrypter != null)
             {
                 m_encrypter.Deinit();
-                m_encrypter = null;
             }
             if (m_decrypter != null)
             {
                 m_decrypter.Deinit();
-                m_decrypter = null;
             }
             m_connected = false;
         }
@@ -413,12 +417,13 @@ namespace QuariRo.CML.Network
         private void OnConnect(IAsyncResult ar)
         {
             Socket sock = (Socket) ar.AsyncState;
+            m_connecting = false;
             try
             {
+                sock.EndConnect(ar);
                 if (sock.Connected)
                 {
                     m_connected = true;
-                    m_connecting = false;
                     if (NetworkEvent != null)
                         NetworkEvent(this, new NetworkEventEventArgs(NetworkEventType.ConnectedToServer, sock.RemoteEndPoint));
                     SetupRecieveCallback(sock);
@@ -434,6 +439,8 @@ namespace QuariRo.CML.Network
                 sock.Close();
                 if (LogMessage != null)
                     LogMessage(this, new MessageEventArgs(ex));
+                if (NetworkEvent != null)
+                    NetworkEvent(this, new NetworkEventEventArgs(NetworkEventType.DeviceConnectionError, null, "Не удалось установить соединение с сервером"));
             }
         }
 
@@ -469,13 +476,13 @@ namespace QuariRo.CML.Network
                             byte[] recieved_data = new byte[nReadBytes];
                             Array.ConstrainedCopy(m_byBuff, 0, recieved_data, 0, nReadBytes);
                             m_received.AddRange(m_decrypter.Decode(recieved_data));
-                            if (m_received.IndexOf(0xFD) >= 0)
+                            while (m_received.IndexOf(0xFD) >= 0)
                             {
                                 byte[] buff = new byte[m_received.IndexOf(0xFD) + 1];
                                 Array.Copy(m_received.ToArray(), buff, buff.Length);
                                 if (NetworkEvent != null)
                                     NetworkEvent(this, new NetworkEventEventArgs(NetworkEventType.DataRecievedFromServer, sock.RemoteEndPoint, buff));
-                                m_received = new List<byte>();// почему-то не удаляется из листа, очищаем пошустрому.
+                                m_received.RemoveRange(0, buff.Length); // байты следующего сообщения остаются
                             }
                             recieved_data = null;
                         }
@@ -483,6 +490,9 @@ namespace QuariRo.CML.Network
                     }
                     else
                     {
+                        // сессия закрыта, если это текущий сокет (не закрытый Disconnect/Connect)
+                        if (sock == m_sock)
+                            m_connected = false;
                         if (sock.RemoteEndPoint != null)
                         {
                             var endpoint = sock.RemoteEndPoint.ToString();
@@ -498,6 +508,8 @@ namespace QuariRo.CML.Network
                 }
                 catch
                 {
+                    if (sock == m_sock)
+                        m_connected = false;
                     sock.Close();
                     if (NetworkEvent != null)
                         NetworkEvent(this, new NetworkEventEventArgs(NetworkEventType.DisonnectedFromServer));

@@ -28,7 +28,7 @@ namespace QuariRo.CML.Network
         public CMLDevice(Socket sock, CMLEncryptionAlgorythm cryptMethod, byte[] masterKey)
         {
             Sock = sock;
-            Address = sock.ToString();
+            Address = sock.RemoteEndPoint.ToString();
             // запоминаем адрес при подключении: после сброса соединения (RST) Socket.RemoteEndPoint бросает исключение
             m_remoteEndpoint = (IPEndPoint)sock.RemoteEndPoint;
 
@@ -134,8 +134,9 @@ namespace QuariRo.CML.Network
 
                             if (cot > 0)
                             {
+                                // остаток, не вошедший в буфер, - продолжение тех же данных
                                 var buffer = new byte[cot];
-                                Sock.Receive(buffer);
+                                notProcessed.AddRange(m_decrypter.Decode(buffer.Take(Sock.Receive(buffer)).ToArray()));
                             }
                         }
                     }

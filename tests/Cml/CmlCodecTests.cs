@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -143,6 +144,90 @@ namespace QuariRo.Tests.Cml
 			finally
 			{
 				server.StopServer();
+			}
+		}
+
+		[Fact]
+		public void CmlServer_KeepsWhatArrivesBeyondOneRead()
+		{
+			var port = A28StandIn.FreePort();
+			var server = new CMLServer("127.0.0.1", port, (uint)CMLEncryptionAlgorythm.RC4, "", 5);
+			var data = new BlockingCollection<byte[]>();
+			server.NetworkEvent += (s, e) => { if (e.EventType == NetworkEventType.DataReceived) data.Add(e.ByteData); };
+			server.StartListen();
+			try
+			{
+				using (var panel = new TestPanel(port))
+				{
+					var pings = Enumerable.Range(1, 60).SelectMany(i => new PING((uint)i).ToByteArray()).ToArray();
+					panel.Send(pings);
+					var got = new List<byte>();
+					byte[] chunk;
+					while (got.Count < pings.Length && data.TryTake(out chunk, 3000))
+						got.AddRange(chunk);
+
+					Assert.True(pings.Length > 256);
+					Assert.Equal(pings, got);
+				}
+			}
+			finally
+			{
+				server.StopServer();
+			}
+		}
+
+		[Fact]
+		public void CmlClientDevice_UnreachableServer_EndsConnecting()
+		{
+			var client = new CMLClientDevice("127.0.0.1", A28StandIn.FreePort(), CMLEncryptionAlgorythm.None, "");
+			client.Connect();
+			for (var i = 0; i < 50 && client.Connecting; i++)
+				Thread.Sleep(100);
+
+			Assert.False(client.Connecting);
+			Assert.False(client.Connected);
+		}
+
+		/// <summary>
+		/// 012's client: each message of one read, the server's close, and a second connect after Disconnect.
+		/// </summary>
+		[Fact]
+		public void CmlClientDevice_SplitsARead_SeesTheClose_AndConnectsAgain()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var client = new CMLClientDevice("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, CMLEncryptionAlgorythm.None, "");
+			var messages = new BlockingCollection<byte[]>();
+			client.NetworkEvent += (s, e) => { if (e.EventType == NetworkEventType.DataRecievedFromServer) messages.Add(e.ByteData); };
+			try
+			{
+				client.Connect();
+				using (var server = listener.AcceptSocket())
+				{
+					server.Send(new byte[] { 0x01, 0xFD, 0x02, 0xFD });
+					byte[] first, second;
+					Assert.True(messages.TryTake(out first, 3000));
+					Assert.True(messages.TryTake(out second, 3000));
+					Assert.Equal(new byte[] { 0x01, 0xFD }, first);
+					Assert.Equal(new byte[] { 0x02, 0xFD }, second);
+				}
+				for (var i = 0; i < 30 && client.Connected; i++)
+					Thread.Sleep(100);
+				Assert.False(client.Connected);
+
+				client.Disconnect();
+				client.Connect();
+				using (listener.AcceptSocket())
+				{
+					for (var i = 0; i < 30 && !client.Connected; i++)
+						Thread.Sleep(100);
+					Assert.True(client.Connected);
+				}
+			}
+			finally
+			{
+				client.Dispose();
+				listener.Stop();
 			}
 		}
 	}

@@ -138,7 +138,7 @@ namespace QuariRo.Tests.Cml
 		}
 
 		/// <summary>
-		/// One framed message a write, spaced: the service drops what waits behind a read.
+		/// One framed message a write, spaced: the service joins no frame split over two reads.
 		/// </summary>
 		public void Send(byte[] frame)
 		{
