@@ -89,6 +89,13 @@ namespace QuariRo.Common.WindowsServiceConfig
                 m_jupiterServiceController = null;
             }
 
+            // Закроем дескриптор соединения со службой обработки событий Neman.
+            if (m_nemanServiceController != null)
+            {
+                m_nemanServiceController.Dispose();
+                m_nemanServiceController = null;
+            }
+
             // Закроем дескриптор соединения со службой обработки событий Barrier.
             if (m_barrierServiceController != null)
             {
@@ -437,8 +444,8 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 m_logger.Error("Connection to Multi events source service failed: {0}", ex.Message);
 
-                m_barrierServiceController.Dispose();
-                m_barrierServiceController = null;
+                m_multiServiceController.Dispose();
+                m_multiServiceController = null;
             }
         }
     }

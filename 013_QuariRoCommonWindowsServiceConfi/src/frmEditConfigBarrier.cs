@@ -59,8 +59,9 @@ namespace QuariRo.Common.WindowsServiceConfig
                 // Load maps it back the opposite way.
                 Config.UseComPort = (uint)(cbInpChannel.SelectedIndex == 0 ? 1 : 0);
                 Config.ComNumber = (uint) numComNumber.Value;
-                // m_baudRate holds the same values in the same order as the combo items.
-                Config.ComBaudRate = m_baudRate[cbComBaudRate.SelectedIndex];
+                // m_baudRate holds the same values in the same order as the combo items. With no
+                // rate selected (a stored rate not in the list) the stored rate is kept.
+                Config.ComBaudRate = cbComBaudRate.SelectedIndex < 0 ? Config.ComBaudRate : m_baudRate[cbComBaudRate.SelectedIndex];
 
                 if (!IsPossibleSourceConfig())
                 {
@@ -111,6 +112,8 @@ namespace QuariRo.Common.WindowsServiceConfig
             catch (Exception exc)
             {
                 logger.Error(exc, AndlocaleIniFile.Instance.ReadValue("WSC_LOG_ERROR_DB_SAVE", Resources.LogErrorDBSave));
+                // The source was not saved, so the dialog stays open.
+                m_canClose = false;
             }
         }
 
@@ -170,13 +173,16 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 FillNetworkInterfaceList();
 
-                cbNetworkInterface.SelectedIndex = -1;
+                // The any-interface item stays selected when the stored host is not found below.
+                cbNetworkInterface.SelectedIndex = 0;
                 tbTitle.Text                     = Config.Name;
                 // A new source starts with the description of its source type.
                 tbDescription.Text               = Config.EventSourceId > 0 ? Config.Description : Config.EventSourceType.Description;
                 chkEnabled.Checked               = Config.Enabled;
                 numInternalNumber.Value          = Config.InternalNumber;
-                numCommChannel.Value             = Config.ChannelNum;
+                // The config allows channel numbers up to 255; a larger one than the box takes is
+                // shown as its maximum, since a value out of range would throw and skip the rest.
+                numCommChannel.Value             = Math.Min(Config.ChannelNum, numCommChannel.Maximum);
                 numObjectNum2000Shift.Value      = Config.ObjectNumber2000Shift;
                 numObjectNum2007Shift.Value      = Config.ObjectNumber2007Shift;
                 numEventFilteredTime.Value       = Config.EventFilteredTime;
@@ -185,7 +191,8 @@ namespace QuariRo.Common.WindowsServiceConfig
                 // and TCP field sets.
                 cbInpChannel.SelectedIndex       = Config.UseComPort == 0 ? 1 : 0;
                 numComNumber.Value               = Config.ComNumber;
-                // IndexOf gives -1 for a rate not in the list, which leaves no rate selected.
+                // IndexOf gives -1 for a rate not in the list, which leaves no rate selected; Save
+                // then keeps the stored rate.
                 cbComBaudRate.SelectedIndex      = m_baudRate.IndexOf(Config.ComBaudRate);
                 numPort.Text                     = Config.Port.ToString();
 

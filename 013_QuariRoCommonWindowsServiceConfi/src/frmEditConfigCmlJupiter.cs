@@ -90,8 +90,8 @@ namespace QuariRo.Common.WindowsServiceConfig
                     return;
                 }
 
-                // This is set before the database call. An exception from saving is only logged,
-                // and the dialog still closes.
+                // This is set before the database call. An exception from saving is logged, and
+                // the catch below keeps the dialog open.
                 m_canClose = true;
 
                 EventSourceDBWorker.ModifyEventSourceConfig(Config, dbOperation, Config.EventSourceType);
@@ -119,6 +119,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             catch(Exception ex)
             {
                 logger.Error(ex, AndlocaleIniFile.Instance.ReadValue("WSC_LOG_ERROR_DB_SAVE", Resources.LogErrorDBSave));
+                m_canClose = false;
             }
         }
 
@@ -197,12 +198,13 @@ namespace QuariRo.Common.WindowsServiceConfig
                 this.tbTitle.Text = Config.Name;
                 // A new source (id <= 0) starts with its type's description.
                 this.tbDescription.Text = (Config.EventSourceId > 0) ? Config.Description : Config.EventSourceType.Description;
-                // NumericUpDown throws when a value is outside Minimum..Maximum, for example port
-                // 0. The catch below then skips every later field.
+                // NumericUpDown throws when a value is outside Minimum..Maximum, and the catch below
+                // would then skip every later field. The config allows channel numbers up to 255,
+                // so a larger one is shown as the box's maximum.
                 this.numPort.Value = Config.Port;
                 this.chkEnabled.Checked = Config.Enabled;
                 this.numInternalNumber.Value = Config.InternalNumber;
-                this.numCommChannel.Value = Config.ChannelNum;
+                this.numCommChannel.Value = Math.Min(Config.ChannelNum, numCommChannel.Maximum);
                 this.numObjectNumShift.Value = Config.ObjectNumberShift;
                 this.numPingInterval.Value = Config.PingInterval;
                 if (m_possibleHosts.Contains(Config.Host))

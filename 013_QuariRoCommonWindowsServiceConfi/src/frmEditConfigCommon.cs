@@ -94,8 +94,8 @@ namespace QuariRo.Common.WindowsServiceConfig
 			try
 			{
 				FillNetworkInterfaceList();
-				// No interface is preselected; one is chosen only if the stored host is found
-				// below.
+				// No interface is preselected; switching to TCP below picks the any-interface item,
+				// and the stored host replaces it if it is found.
 				cbNetworkInterface.SelectedIndex = -1;
 
 				tbTitle.Text = Config.Name;
@@ -106,7 +106,9 @@ namespace QuariRo.Common.WindowsServiceConfig
 
 				numInternalNumber.Value = Config.InternalNumber;
 				cbChannelType.SelectedItem = Config.ChannelType;
-				numCommChannel.Value = Config.ChannelNum;
+				// The config allows channel numbers up to 255; a larger one than the box takes is
+				// shown as its maximum, since a value out of range would throw and skip the rest.
+				numCommChannel.Value = Math.Min(Config.ChannelNum, numCommChannel.Maximum);
 				numObjectNumShift.Value = Config.ObjectNumberShift;
 
 				// FindString matches the start of the displayed text, ignoring case, and returns
@@ -114,8 +116,9 @@ namespace QuariRo.Common.WindowsServiceConfig
 				cbProtocol.SelectedIndex = cbProtocol.FindString(Config.EventSourceProtocol.ProtocolName);
 
 				// Setting the index raises cbTransport_SelectedIndexChanged, which switches the
-				// serial and TCP fields shown.
-				cbTransport.SelectedIndex = cbTransport.FindString(Config.TransportProtocol.ProtocolName);
+				// serial and TCP fields shown. The item is found by its key, the protocol name,
+				// since the displayed text may be localized.
+				cbTransport.SelectedIndex = cbTransport.Items.Cast<KeyValuePair<string, string>>().ToList().FindIndex(i => i.Key == Config.TransportProtocol.ProtocolName);
 
 				Rs232TransportProtocolConfiguration rs232ProtocolConfiguration = Config.TransportProtocol as Rs232TransportProtocolConfiguration;
 				if (rs232ProtocolConfiguration != null)
@@ -137,8 +140,8 @@ namespace QuariRo.Common.WindowsServiceConfig
 						}
 						else
 						{
-							// The stored host is not on this machine now, so the combobox stays
-							// empty and the user must pick an interface.
+							// The stored host is not on this machine now, so the any-interface item
+							// stays selected.
 							DialogsHelper.ShowWarning(String.Format(AndlocaleIniFile.Instance.ReadValue("WSC_DLG_WARN_NETWORK_INTERFACE_NOT_FOUND", Resources.ErrorNetworkInterfaceNotFound), tcpIpTransportProtocolConfiguration.Host, System.Environment.NewLine));
 						}
 					}
@@ -399,7 +402,8 @@ namespace QuariRo.Common.WindowsServiceConfig
                 {
                     Config.TransportProtocol = new Rs232TransportProtocolConfiguration()
                     {
-                        PortNumber = cbComNumber.SelectedItem.ToString(),
+                        // With no port selected (none on this machine) the stored port is kept.
+                        PortNumber = cbComNumber.SelectedItem?.ToString() ?? (Config.TransportProtocol as Rs232TransportProtocolConfiguration)?.PortNumber,
                         BaudRate = (int) (uint) cbComBaudRate.SelectedItem
                     };
                 }
@@ -453,6 +457,8 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 logger.Error(ex,
                         AndlocaleIniFile.Instance.ReadValue("WSC_LOG_ERROR_DB_SAVE", Resources.LogErrorDBSave));
+                // The source was not saved, so the dialog stays open.
+                m_canClose = false;
             }
         }
 

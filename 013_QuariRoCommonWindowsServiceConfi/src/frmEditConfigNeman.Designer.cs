@@ -319,7 +319,7 @@ namespace QuariRo.Common.WindowsServiceConfig
             this.numReconnectFilterInterval.Increment = new decimal(new int[] { 10, 0, 0, 0 });
             this.numReconnectFilterInterval.Location = new System.Drawing.Point(174, 316);
             this.numReconnectFilterInterval.Maximum = new decimal(new int[] { 1800, 0, 0, 0 });
-            this.numReconnectFilterInterval.Minimum = new decimal(new int[] { 5, 0, 0, 0 });
+            this.numReconnectFilterInterval.Minimum = new decimal(new int[] { 0, 0, 0, 0 });
             this.numReconnectFilterInterval.Name = "numReconnectFilterInterval";
             this.numReconnectFilterInterval.Size = new System.Drawing.Size(128, 22);
             this.numReconnectFilterInterval.TabIndex = 7;

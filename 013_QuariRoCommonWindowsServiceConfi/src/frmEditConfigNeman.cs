@@ -101,6 +101,8 @@ namespace QuariRo.Common.WindowsServiceConfig
             {
                 logger.Error(ex, AndlocaleIniFile.Instance.ReadValue("WSC_LOG_ERROR_DB_SAVE",
                      Resources.LogErrorDBSave));
+                // The source was not saved, so the dialog stays open.
+                m_canClose = false;
             }            
         }
 
@@ -152,11 +154,12 @@ namespace QuariRo.Common.WindowsServiceConfig
                 // A new source starts with the description of its type.
                 tbDescription.Text =  Config.EventSourceId > 0 ? Config.Description : Config.EventSourceType.Description;
                 // A value outside a control's Minimum..Maximum throws. The catch logs it, and the
-                // fields after it keep their designer defaults.
+                // fields after it keep their designer defaults. The config allows channel numbers
+                // up to 255, so a larger one is shown as the box's maximum.
                 numPort.Value = Config.Port;
                 chkEnabled.Checked = Config.Enabled;
                 numInternalNumber.Value = Config.InternalNumber;
-                numCommChannel.Value = Config.ChannelNum;
+                numCommChannel.Value = Math.Min(Config.ChannelNum, numCommChannel.Maximum);
                 numObjectNumShift.Value = Config.ObjectNumberShift;
                 numReconnectFilterInterval.Value = Config.ReconnectFilterInterval;
                 // The value is zero-padded to the box's MaxLength of 7. For example, 42 becomes

@@ -19,7 +19,8 @@ namespace QuariRo.Common.WindowsServiceConfig
 
         private List<CmlEventSourceConfig> m_cmlJupiterConfigs;
         private List<NemanEventSourceConfig> m_nemanConfigs;
-        private List<BarrierEventSourceConfig> m_barrierConfigs;
+        // Created here, since CheckControls reads it when the grid is bound before the first load.
+        private List<BarrierEventSourceConfig> m_barrierConfigs = new List<BarrierEventSourceConfig>();
         private List<CommonEventSourceConfig> m_commonConfigs;
 
         /// <summary>

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using QuariRo.Common.AndromedaConfig;
 using QuariRo.Common.DB;
 using QuariRo.Common.EventSources;
 using QuariRo.Common.EventSources.Configurations.TransportProtocol;
@@ -233,6 +235,96 @@ namespace QuariRo.Tests.ConfigTool
 
 			Assert.Equal(new[] { true, false }, saveEnabled);
 			Assert.Equal(before, EventSourceDBWorker.GetCommonEventSourceConfigs().Count);
+		}
+
+		[Fact]
+		public void Editors_WithAChannelNumberAboveTheirBox_LoadTheFieldsAfterIt()
+		{
+			var loaded = new List<string>();
+			Run(() =>
+			{
+				var cml = new frmEditConfigCmlJupiter { Config = CmlEventSourceConfig.CreateFromDB(5, "Wide", "", false, "CommChannelNum=150;Port=7620;ChannelType=4;PingInterval=60", EventSourceType.CmlEventSourceType) };
+				var neman = new frmEditConfigNeman { Config = NemanEventSourceConfig.CreateFromDB(6, "Wide", "", false, "CommChannelNum=150;Port=7621;ServerId=0000042;ReconnectFilterInterval=0", EventSourceType.NemanEventSourceType) };
+				var barrier = new frmEditConfigBarrier { Config = BarrierEventSourceConfig.CreateFromDB(7, "Wide", "", false, "CommChannelNum=150;UseCom=0;Host=0.0.0.0;Port=7622", EventSourceType.BarrierEventSourceType) };
+				var common = new frmEditConfigCommon { Config = new CommonEventSourceConfig { ChannelNum = 150 } };
+				foreach (var editor in new Form[] { cml, neman, barrier, common })
+					editor.Show();
+				loaded.Add(Field<NumericUpDown>(cml, "numCommChannel").Value + " " + Field<NumericUpDown>(cml, "numPingInterval").Value + " " + Field<ComboBox>(cml, "_cmbChannelType").SelectedItem);
+				loaded.Add(Field<TextBox>(neman, "tbServerId").Text + " " + Field<NumericUpDown>(neman, "numReconnectFilterInterval").Value);
+				loaded.Add(Field<ComboBox>(barrier, "cbInpChannel").SelectedIndex + " " + Field<ComboBox>(common, "cbTransport").Text);
+				foreach (var editor in new Form[] { cml, neman, barrier, common })
+					editor.Dispose();
+			});
+
+			Assert.Equal(new[] { "99 60 Ethernet", "0000042 0", "1 TCP" }, loaded);
+		}
+
+		[Fact]
+		public void Editors_WhoseDatabaseWriteFails_StayOpen()
+		{
+			// 99999 is no stored source (deleted meanwhile), so the stand-in refuses the update.
+			var editors = new Form[]
+			{
+				new frmEditConfigCmlJupiter { Config = new CmlEventSourceConfig(EventSourceType.CmlEventSourceType) { EventSourceId = 99999, Name = "Gone" }, ExistingSourceConfigs = new List<BaseEventSourceConfig>() },
+				new frmEditConfigNeman { Config = new NemanEventSourceConfig(EventSourceType.NemanEventSourceType) { EventSourceId = 99999, Name = "Gone" }, ExistingSourceConfigs = new List<BaseEventSourceConfig>() },
+				new frmEditConfigBarrier { Config = new BarrierEventSourceConfig(EventSourceType.BarrierEventSourceType) { EventSourceId = 99999, Name = "Gone" }, ExistingSourceConfigs = new List<BaseEventSourceConfig>() },
+				new frmEditConfigCommon { Config = new CommonEventSourceConfig { EventSourceId = 99999, Name = "Gone" }, ExistingSourceConfigs = new List<BaseEventSourceConfig>() }
+			};
+			var open = new List<bool>();
+			Run(() =>
+			{
+				foreach (var editor in editors)
+				{
+					editor.Show();
+					Click(editor, "btnSave_Click");
+					editor.Close();
+					open.Add(editor.Visible);
+					Click(editor, "btnCancel_Click");
+					editor.Dispose();
+				}
+			});
+
+			Assert.Equal(new[] { true, true, true, true }, open);
+		}
+
+		[Fact]
+		public void Editors_WithNothingSelectedInAHiddenOrEmptyList_StillSave()
+		{
+			var ini = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AndlocaleIniFile.FILE_NAME);
+			var iniText = File.ReadAllText(ini);
+			BarrierEventSourceConfig barrier = null;
+			CommonEventSourceConfig common = null;
+			try
+			{
+				// A Barrier over TCP whose host is not on this machine and whose rate is not listed.
+				Run(() => EditAndSave(new frmEditConfigBarrier { Config = new BarrierEventSourceConfig(EventSourceType.BarrierEventSourceType) { Name = "Barrier far host", UseComPort = 0, Host = "203.0.113.9", Port = 7623, ComBaudRate = 250000 }, ExistingSourceConfigs = AllConfigs() }, f => { }));
+				barrier = EventSourceDBWorker.GetBarrierEventSourceConfigs().Single();
+				// A COM source, with the transport names localized, on a machine without serial ports.
+				new IniFile(ini).IniWriteValue("Strings", "WSC_LBL_SOURCE_INPUT_CHANNEL_COM", "Последовательный порт");
+				Run(() => EditAndSave(new frmEditConfigCommon { Config = new CommonEventSourceConfig { Name = "LLR8000 without ports", TransportProtocol = new Rs232TransportProtocolConfiguration { PortNumber = "/dev/ttyUSB7", BaudRate = 9600 } }, ExistingSourceConfigs = AllConfigs() },
+					f => Field<ComboBox>(f, "cbComNumber").Items.Clear()));
+				common = EventSourceDBWorker.GetCommonEventSourceConfigs().Single(c => c.Name == "LLR8000 without ports");
+			}
+			finally
+			{
+				File.WriteAllText(ini, iniText);
+				Delete(barrier);
+				Delete(common);
+			}
+
+			Assert.Equal("0.0.0.0 250000", barrier.Host + " " + barrier.ComBaudRate);
+			Assert.Equal("/dev/ttyUSB7", Assert.IsType<Rs232TransportProtocolConfiguration>(common.TransportProtocol).PortNumber);
+		}
+
+		[Fact]
+		public void MainForm_SelectionChangedBeforeTheFirstLoad_KeepsTheFormLoading()
+		{
+			// .NET raises CurrentChanged when Load rebinds the grid, before the lists are read.
+			Run(() =>
+			{
+				using (var main = new frmMain())
+					Click(main, "eventSourceTableBindingSource_CurrentChanged");
+			});
 		}
 
 		[Fact]
