@@ -62,6 +62,15 @@ namespace QuariRo.Tests
 		}
 
 		[Fact]
+		public void GetCommonEventSourceConfigs_ALoadedSourceAsksForNoServiceRestart()
+		{
+			var loaded = EventSourceDBWorker.GetCommonEventSourceConfigs().First(c => c.Name == "LLR8000 over TCP");
+
+			Assert.Equal(9002u, loaded.InternalNumber);
+			Assert.False(loaded.ServiceRestartRequired);
+		}
+
+		[Fact]
 		public void GetBarrierEventSourceConfigs_KeepsOnlyTheFirstStoredSource()
 		{
 			var barrier = EventSourceType.BarrierEventSourceType;

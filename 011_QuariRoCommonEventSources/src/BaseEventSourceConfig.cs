@@ -115,10 +115,11 @@ namespace QuariRo.Common.EventSources
             this.Description = row.Description;
             // A null Enabled column loads as false.
             this.EnabledField = row.Enabled ?? default(bool);
-            this.ServiceRestartRequired = false;
             // Only values present in Params are replaced; all others keep the field initializers,
             // including the random port.
             this.DeserializeProperties(row.Params);
+            // Cleared after the aliased setters ran, so a freshly loaded config asks for no restart.
+            this.ServiceRestartRequired = false;
             #endregion
         }
 
@@ -131,21 +132,21 @@ namespace QuariRo.Common.EventSources
             this.Description = row.Description;
             this.EnabledField = row.Enabled;
             this.DeserializeProperties(row.Params);
+            this.ServiceRestartRequired = false;
             #endregion
         }
 
         /// <summary>
         /// Fills public properties marked with AliasAttribute from a "Key=Value;Key=Value" string.
         /// Keys match case-insensitively; empty entries between ';' are skipped. An entry without
-        /// '=' throws IndexOutOfRangeException, and a value containing '=' is cut at the second
-        /// '='. With duplicate keys, the first occurrence wins. In this class Host, Port and
+        /// '=' throws IndexOutOfRangeException; a value may itself contain '='. With duplicate keys, the first occurrence wins. In this class Host, Port and
         /// Enabled carry no alias, so they are not set here.
         /// </summary>
         private void DeserializeProperties(string paramseters)
         {
             #region code
             var parameters = paramseters.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            var pairs = parameters.Select(a => a.Split('=')).Select(a => new KeyValuePair<string, string>(a[0].ToUpper(), a[1])).ToList();
+            var pairs = parameters.Select(a => a.Split(new[] { '=' }, 2)).Select(a => new KeyValuePair<string, string>(a[0].ToUpper(), a[1])).ToList();
 
             foreach (var propertyInfo in GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public).ToList())
             {
@@ -429,7 +430,8 @@ namespace QuariRo.Common.EventSources
             else
             {
                 conflicted =
-                    sourceConfigs.Where(e => string.Equals(e.Host.ToUpper(), testHost.ToUpper()) || string.Equals(e.Host, AnyHost))
+                    sourceConfigs.Where(e => (((e as CommonEventSourceConfig)?.TransportProtocol as TcpIpTransportProtocolConfiguration)?.Host ?? e.Host) is string host &&
+                                             (string.Equals(host.ToUpper(), testHost.ToUpper()) || string.Equals(host, AnyHost)))
                     .Select(e => e)
                     .ToList();
             }

@@ -65,14 +65,16 @@ namespace QuariRo.Common.EventSources
         private void DeserializeProperties(string paramseters)
         {
             // Keys are upper-cased but not trimmed, and a piece without '=' throws
-            // IndexOutOfRangeException here.
-            var param = paramseters.Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).Select(a => a.Split('=')).Select(a => new System.Collections.Generic.KeyValuePair<string, string>(a[0].ToUpper(), a[1])).ToList();
+            // IndexOutOfRangeException here; a value may itself contain '='.
+            var param = paramseters.Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).Select(a => a.Split(new[] { '=' }, 2)).Select(a => new System.Collections.Generic.KeyValuePair<string, string>(a[0].ToUpper(), a[1])).ToList();
             foreach (var par in this.GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public).ToList())
             {
                 string tempVal;
-                // Matching is by prefix plus property name, e.g. Preffix "BR" and property Speed
-                // give key "BRSPEED"; the first duplicate wins, unlike CreateFromDB.
-                if ((tempVal= param.FirstOrDefault(a => a.Key == (this.Preffix+par.Name).ToUpper()).Value) != null)
+                var alias = par.GetCustomAttributes(typeof(attributes.AliasAttribute), false).FirstOrDefault() as attributes.AliasAttribute;
+                // Matching is by prefix plus the first alias that ToString writes, or the property
+                // name without one, e.g. Preffix "BR" and property Speed give key "BRSPEED"; the
+                // first duplicate wins, unlike CreateFromDB.
+                if ((tempVal= param.FirstOrDefault(a => a.Key == (this.Preffix+(alias?.Alias.FirstOrDefault() ?? par.Name)).ToUpper()).Value) != null)
                 {
                     // Convert.ChangeType uses the current culture and fails on enums or nullable
                     // types; a read-only public property throws when set.
@@ -94,8 +96,8 @@ namespace QuariRo.Common.EventSources
             foreach (var par in this.GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public).ToList())
             {
                 attributes.AliasAttribute alias;
-                // Only properties with AliasAttribute are written, and the first alias is used, so
-                // output names may differ from the property names DeserializeProperties looks up.
+                // Only properties with AliasAttribute are written, under their first alias, which is
+                // the name DeserializeProperties looks up.
                 if ((alias= par.GetCustomAttributes(typeof(attributes.AliasAttribute), false).FirstOrDefault() as attributes.AliasAttribute)!=null)
                 {
                     // Every entry starts with ';', so the result has a leading separator, which

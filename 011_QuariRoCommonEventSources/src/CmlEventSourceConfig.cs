@@ -133,8 +133,9 @@ namespace QuariRo.Common.EventSources
             }
             set
             {
-                // The equality check runs before clamping, so setting 3 while the value is 90
-                // still flags a restart and then stores 90.
+                // Clamped before the equality check, so setting 3 while the value is 90 changes
+                // nothing and flags no restart.
+                value = CheckPingInterval(value) ? value : DEFAULT_PING_INTERVAL;
                 if (m_pingInterval == value)
                 {
                     return;
@@ -142,7 +143,7 @@ namespace QuariRo.Common.EventSources
 
                 SetServiceToRestart();
 
-                m_pingInterval = CheckPingInterval(value) ? value : DEFAULT_PING_INTERVAL;
+                m_pingInterval = value;
             }
         }
 

@@ -32,6 +32,7 @@ namespace QuariRo.Tests.ConfigTool
 			yield return new object[] { Common(new TcpIpTransportProtocolConfiguration { Host = "0.0.0.0", Port = 7700 }), Cml("cml", "0.0.0.0", 7700), "\ncml (0.0.0.0:7700)" };
 			yield return new object[] { tested, Cml("other port", "0.0.0.0", 7701), null };
 			yield return new object[] { Cml("tested", "192.0.2.2", 7700, id: 10), Cml("other host", "192.0.2.3", 7700), null };
+			yield return new object[] { Cml("tested", "192.0.2.2", 7700, id: 10), Common(new TcpIpTransportProtocolConfiguration { Host = "192.0.2.3", Port = 7700 }), null };
 			yield return new object[] { tested, Cml("disabled", "0.0.0.0", 7700, enabled: false), null };
 			yield return new object[] { Cml("tested", "0.0.0.0", 7700, enabled: false, id: 10), Cml("enabled", "0.0.0.0", 7700), null };
 			yield return new object[] { tested, Cml("itself", "0.0.0.0", 7700, id: 10), null };
