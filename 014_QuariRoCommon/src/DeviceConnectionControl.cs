@@ -50,19 +50,20 @@ namespace QuariRo.Common
     {
       try
       {
-        foreach (var pair in DisconnectedDevices)
-        {
-          if ((DateTime.Now - pair.Value).TotalSeconds >= DisconnectFilterInterval)
+        lock (DisconnectedDevices)
+          foreach (var pair in DisconnectedDevices)
           {
-            lock (DisconnectedDevices)
-              DisconnectedDevices.Remove(pair.Key);
+            if ((DateTime.Now - pair.Value).TotalSeconds >= DisconnectFilterInterval)
+            {
+              lock (DisconnectedDevices)
+                DisconnectedDevices.Remove(pair.Key);
 
-            // The alarm carries the time of the first disconnect, not the time the filter ran out.
-            EvMan.AddEvent("ZZWF", pair.Key, pair.Value);
-            Logger.Info("DCC.CheckDisconnectedDevice: {0:0000} removed from disconnected", pair.Key);
-            break;
+              // The alarm carries the time of the first disconnect, not the time the filter ran out.
+              EvMan.AddEvent("ZZWF", pair.Key, pair.Value);
+              Logger.Info("DCC.CheckDisconnectedDevice: {0:0000} removed from disconnected", pair.Key);
+              break;
+            }
           }
-        }
       }
       catch { }
     }
@@ -152,7 +153,8 @@ namespace QuariRo.Common
       {
         // The first disconnect only starts the filter window; the alarm comes later from the timer
         // or a later disconnect.
-        DisconnectedDevices.Add(objectNumber, DateTime.Now);
+        lock (DisconnectedDevices)
+          DisconnectedDevices.Add(objectNumber, DateTime.Now);
         Logger.Info("DCC.DeviceDisconnected: {0:0000} added to disconnected", objectNumber);
       }
     }

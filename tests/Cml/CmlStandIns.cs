@@ -15,13 +15,16 @@ using QuariRo.CML.Network.Cryptography;
 namespace QuariRo.Tests.Cml
 {
 	/// <summary>
-	/// Event manager: answers every frame (ended by 0x14) with 0x06 and keeps its text.
+	/// Event manager: answers every frame (ended by 0x14) with 0x06 and keeps its text; when Silent,
+	/// the test answers on the latest connection with Reply.
 	/// </summary>
 	public sealed class TestEvMan : IDisposable
 	{
 		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
 		public readonly BlockingCollection<string> Frames = new BlockingCollection<string>();
 		public readonly ConcurrentQueue<string> Seen = new ConcurrentQueue<string>();
+		public bool Silent;
+		private NetworkStream _latest;
 
 		public TestEvMan()
 		{
@@ -48,7 +51,7 @@ namespace QuariRo.Tests.Cml
 			var buffer = new byte[1024];
 			try
 			{
-				var stream = client.GetStream();
+				var stream = _latest = client.GetStream();
 				int n;
 				while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
 					for (var i = 0; i < n; i++)
@@ -61,10 +64,16 @@ namespace QuariRo.Tests.Cml
 						Frames.Add(Encoding.UTF8.GetString(frame.ToArray()));
 						Seen.Enqueue(Encoding.UTF8.GetString(frame.ToArray()));
 						frame.Clear();
-						stream.WriteByte(0x06);
+						if (!Silent)
+							stream.WriteByte(0x06);
 					}
 			}
 			catch (Exception) { }
+		}
+
+		public void Reply(byte answer)
+		{
+			_latest.WriteByte(answer);
 		}
 
 		/// <summary>

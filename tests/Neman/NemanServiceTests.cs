@@ -9,6 +9,8 @@ using System.ServiceProcess;
 using System.Text;
 using System.Threading;
 using QuariRo.Common.AndromedaConfig;
+using QuariRo.Common.EvMan;
+using QuariRo.Common.Logging;
 using QuariRo.Neman.WindowsService;
 using QuariRo.Stubs.SqlServer;
 using QuariRo.Tests.Cml;
@@ -132,6 +134,62 @@ namespace QuariRo.Tests.Neman
 
 				Assert.StartsWith("5015 18002204E401000001", _f.EvMan.Next("18002204"));
 			}
+		}
+
+		/// <summary>
+		/// The service's EvManMessenger (014) on its own, against an event manager that answers when
+		/// the test says: resend every 1 s, reconnect after 5 s.
+		/// </summary>
+		private static EvManMessenger Messenger(string host, int port, int reconnect = 5000)
+		{
+			return new EvManMessenger(host, port, new AndromedaLogger("EvManMessengerTests"), reconnect, 1000);
+		}
+
+		[Fact]
+		public void EvManMessenger_AnswerToARepeatedFrame_RemovesNoOtherEvent()
+		{
+			var evMan = new TestEvMan { Silent = true };
+			var messenger = Messenger("127.0.0.1", evMan.Port);
+			messenger.AddEvent("E130", 2206, DateTime.Now);
+			messenger.Start();
+			Assert.NotNull(evMan.Next("18002206E130"));
+			Assert.NotNull(evMan.Next("18002206E130"));
+			evMan.Reply(0x06);
+			Thread.Sleep(200);
+			messenger.AddEvent("R130", 2206, DateTime.Now);
+			evMan.Reply(0x06);
+
+			Assert.NotNull(evMan.Next("18002206R130", 5));
+			messenger.Stop();
+		}
+
+		[Fact]
+		public void EvManMessenger_Nak_ResendsOverANewConnection_ThatStaysUp()
+		{
+			var evMan = new TestEvMan { Silent = true };
+			var messenger = Messenger("127.0.0.1", evMan.Port);
+			messenger.AddEvent("E130", 2207, DateTime.Now);
+			messenger.Start();
+			Assert.NotNull(evMan.Next("18002207E130"));
+			evMan.Reply(0x15);
+
+			Assert.NotNull(evMan.Next("18002207E130", 3));
+			Thread.Sleep(500);
+			Assert.True(messenger.Connected);
+			messenger.Stop();
+		}
+
+		[Fact]
+		public void EvManMessenger_HostThatDoesNotResolve_IsTriedAgainOnTheTimer()
+		{
+			var failures = 0;
+			var messenger = Messenger("nonexistent.invalid", 7000, 100);
+			messenger.OnEvManNetworkConnectionFail += e => Interlocked.Increment(ref failures);
+			messenger.Stop(true);
+			Thread.Sleep(1000);
+			messenger.Stop();
+
+			Assert.True(failures > 1);
 		}
 	}
 }

@@ -45,6 +45,18 @@ namespace QuariRo.Common.EvMan
 		private byte[] m_buffer;
 		private Socket m_socket;
 
+		/// <summary>
+		/// Frames sent and answers received on this connection, and the number of the first send of
+		/// the queue head (0 until it goes out). The server answers every frame in order, so an
+		/// answer numbered below that belongs to a repeated copy of an earlier event and removes
+		/// nothing. Guarded by m_sendLock, which also keeps the timer and the receive callback from
+		/// sending at once.
+		/// </summary>
+		private readonly object m_sendLock = new object();
+		private int m_sentCount;
+		private int m_answerCount;
+		private int m_headFirstSend;
+
 		#endregion
 
 		#region <--- Конструкторы --->
@@ -90,7 +102,20 @@ namespace QuariRo.Common.EvMan
 			m_timerSend = new Timer(Math.Abs(sendInterval));
 			// Both timers fire on thread-pool threads, so Start, SendData and the socket callbacks
 			// may run concurrently.
-			m_timerReconnect.Elapsed += (o, e) => Start();
+			m_timerReconnect.Elapsed += (o, e) =>
+			{
+				try
+				{
+					Start();
+				}
+				catch (Exception ex)
+				{
+					// The host name did not resolve: report it and try again on the timer.
+					ReportNetworkException(ex);
+					ReportConnectionFailed();
+					Stop(true);
+				}
+			};
 			m_timerSend.Elapsed += (o, e) => SendData();
 		}
 
@@ -223,8 +248,8 @@ namespace QuariRo.Common.EvMan
 				ip = entry.AddressList.FirstOrDefault(dnsIp => dnsIp.AddressFamily == AddressFamily.InterNetwork && !dnsIp.IsIPv6LinkLocal && !dnsIp.IsIPv6Multicast && !dnsIp.IsIPv6SiteLocal);
 			}
 
-			// Thrown synchronously to the caller, or escapes the reconnect timer handler; no
-			// reconnect is scheduled in that case.
+			// Thrown synchronously to the caller; the reconnect timer handler reports it and
+			// schedules the next attempt.
 			if (ip == null)
 			{
 				throw new Exception("Не удало распознать хост Менеджера событий.");
@@ -261,8 +286,9 @@ namespace QuariRo.Common.EvMan
 
 			if (m_socket != null)
 			{
-				// Shutdown throws if the socket never connected or is already closed; the failure
-				// is swallowed so Connected is always reset and the disconnect is reported.
+				// Shutdown throws if the socket never connected or is already closed; the socket is
+				// still closed, and the failure is swallowed so Connected is always reset and the
+				// disconnect is reported.
 				try
 				{
 					m_socket.Shutdown(SocketShutdown.Both);
@@ -270,6 +296,7 @@ namespace QuariRo.Common.EvMan
 				}
 				catch
 				{
+					m_socket.Close();
 				}
 			}
 
@@ -353,21 +380,30 @@ namespace QuariRo.Common.EvMan
 					return;
 				}
 
-				// отсылаем данные
-				byte[] eventData;
-				if (!m_events.TryGetEvent(out eventData))
+				lock (m_sendLock)
 				{
-					return;
-				}
+					// отсылаем данные
+					byte[] eventData;
+					if (!m_events.TryGetEvent(out eventData))
+					{
+						return;
+					}
 
-				// Blocking is off, so Send can throw on a full buffer; that path goes through
-				// Stop(true) and the event stays queued for the next connection.
-				m_socket.Send(eventData, 0, eventData.Length, SocketFlags.None);
+					// Blocking is off, so Send can throw on a full buffer; that path goes through
+					// Stop(true) and the event stays queued for the next connection.
+					m_socket.Send(eventData, 0, eventData.Length, SocketFlags.None);
+					m_sentCount++;
+					if (m_headFirstSend == 0)
+					{
+						m_headFirstSend = m_sentCount;
+					}
+				}
 
 				ReportDataSent();
 
 				// The timer is rearmed after a send, so the head frame is sent again every
-				// interval until the server acknowledges it.
+				// interval until the server acknowledges it; OnReceive matches each answer to its
+				// copy.
 				m_timerSend.Start();
 			}
 			catch (Exception ex)
@@ -397,6 +433,11 @@ namespace QuariRo.Common.EvMan
 			{
 				// Полулчаем подключенный сокет			
 				socket.EndConnect(ar);
+				// Answers to frames sent on an earlier connection never arrive on this one.
+				lock (m_sendLock)
+				{
+					m_sentCount = m_answerCount = m_headFirstSend = 0;
+				}
 				// Set before arming receive and sending, because SendData returns early while
 				// Connected is false.
 				Connected = true;
@@ -444,9 +485,18 @@ namespace QuariRo.Common.EvMan
 					{
 						// то событие ушло
 						case 0x06:
-							// ACK confirms the queue head, which was the frame sent; dequeuing it
-							// lets the next event go out.
-							m_events.RemoveLastEvent();
+							// ACK confirms the queue head when it answers one of the head's copies;
+							// dequeuing it lets the next event go out.
+							lock (m_sendLock)
+							{
+								if (++m_answerCount < m_headFirstSend || m_headFirstSend == 0)
+								{
+									break;
+								}
+
+								m_headFirstSend = 0;
+								m_events.RemoveLastEvent();
+							}
 							ReportConfirmReceive();
 							SendData();
 							break;
@@ -454,14 +504,12 @@ namespace QuariRo.Common.EvMan
 						case 0x15:
 							ReportResend();
 							// NAK: full reconnect. The head stays queued and is sent again after
-							// the new connection is made.
+							// the new connection is made; no receive is armed on the old socket.
 							Stop();
 							Start();
-							break;
+							return;
 					}
 
-					// A receive is still armed after the NAK restart, so the old socket's closing
-					// read ends up in Stop(true) and can tear down the new connection.
 					ClearBuffer();
 					SetupReceiveCallback(socket);
 				}

@@ -46,6 +46,18 @@ namespace QuariRo.Common.EvMan
 
     private Socket m_socket;
 
+    /// <summary>
+    /// Frames sent and answers received on this connection, and the number of the first send of the
+    /// queue head (0 until it goes out). The manager answers every frame in order, so an answer
+    /// numbered below that belongs to a repeated copy of an earlier event and removes nothing.
+    /// Guarded by m_sendLock, which also keeps the timer and the receive callback from sending at
+    /// once.
+    /// </summary>
+    private readonly object m_sendLock = new object();
+    private int m_sentCount;
+    private int m_answerCount;
+    private int m_headFirstSend;
+
     public bool Connected { get; private set; }
 
     public EvManSender(string host, int port, AndromedaLogger logger, int reconectInterval, int sendInterval)
@@ -94,7 +106,16 @@ namespace QuariRo.Common.EvMan
 
     private void StartTimer(object sender, ElapsedEventArgs e)
     {
-      Start();
+      try
+      {
+        Start();
+      }
+      catch (Exception ex)
+      {
+        // The host name did not resolve: the attempt failed, and the timer is armed again.
+        m_logger.Error(ex, "EvManMessanger.Start");
+        ConnectFailed();
+      }
     }
 
     private void SendTimer(object sender, ElapsedEventArgs e)
@@ -113,13 +134,14 @@ namespace QuariRo.Common.EvMan
 
       if (m_socket != null)
       {
+        // Shutdown throws on a socket that never connected; it is closed all the same.
         try
         {
           m_socket.Shutdown(SocketShutdown.Both);
           m_socket.Close();
           m_socket = null;
         }
-        catch { }
+        catch { m_socket?.Close(); }
       }
 
       Connected = false;
@@ -142,7 +164,8 @@ namespace QuariRo.Common.EvMan
 
       if (IPAddress.TryParse(m_host, out ip) == false)
       {
-        // Only IPv4 addresses are accepted; if the name resolves to none, Start throws.
+        // Only IPv4 addresses are accepted; if the name resolves to none, Start throws (from the
+        // reconnect timer, StartTimer counts that as a failed attempt).
         ip = Dns.GetHostEntry(m_host).AddressList
           .FirstOrDefault(dnsIp =>
             dnsIp.AddressFamily == AddressFamily.InterNetwork &&
@@ -175,6 +198,11 @@ namespace QuariRo.Common.EvMan
       try
       {
         sock.EndConnect(ar);
+        // Answers to frames sent on an earlier connection never arrive on this one.
+        lock (m_sendLock)
+        {
+          m_sentCount = m_answerCount = m_headFirstSend = 0;
+        }
 
         // SetupReceiveCallback already calls Stop(true) when it fails, so returning here leaves
         // the reconnect to that call.
@@ -226,13 +254,23 @@ namespace QuariRo.Common.EvMan
         var data = new byte[read];
         Array.ConstrainedCopy(m_buffer, 0, data, 0, read);
 
-        // Only the first byte counts. 0x06 removes the event just sent and sends the next one.
-        // 0x15 leaves the event queued so the same one is sent again; any other byte is ignored.
+        // Only the first byte counts. 0x06 removes the event just sent and sends the next one,
+        // unless it answers a repeated copy of an earlier event. 0x15 leaves the event queued so
+        // the same one is sent again; any other byte is ignored.
         switch (data[0])
         {
           // EvMan подтвердил получение последнего события
           case 0x06:
-            m_events.RemoveLastEvent();
+            lock (m_sendLock)
+            {
+              if (++m_answerCount < m_headFirstSend || m_headFirstSend == 0)
+              {
+                break;
+              }
+
+              m_headFirstSend = 0;
+              m_events.RemoveLastEvent();
+            }
             m_logger.Info("Ack received");
             OnEvManConfirmReceive?.Invoke(EventArgs.Empty);
             SendData();
@@ -240,6 +278,10 @@ namespace QuariRo.Common.EvMan
 
           // EvMan не распознал посланное ему событие - отправляем его повторно
           case 0x15:
+            lock (m_sendLock)
+            {
+              m_answerCount++;
+            }
             m_logger.Error("Resent data to EvMan");
             OnEvManResend?.Invoke(EventArgs.Empty);
             SendData();
@@ -296,11 +338,19 @@ namespace QuariRo.Common.EvMan
 
         byte[] outData;
 
-        if (m_events.TryGetEvent(out outData))
+        lock (m_sendLock)
         {
-          m_socket.Send(outData, 0, outData.Length, SocketFlags.None);
-          m_logger.Debug("Sent data to EvMan");
-          OnEvManDataSent?.Invoke(EventArgs.Empty);
+          if (m_events.TryGetEvent(out outData))
+          {
+            m_socket.Send(outData, 0, outData.Length, SocketFlags.None);
+            m_sentCount++;
+            if (m_headFirstSend == 0)
+            {
+              m_headFirstSend = m_sentCount;
+            }
+            m_logger.Debug("Sent data to EvMan");
+            OnEvManDataSent?.Invoke(EventArgs.Empty);
+          }
         }
       }
       catch (Exception ex)
