@@ -65,7 +65,8 @@ namespace QuariRo.CML.Common
             get
             {
                 StringBuilder sb = new StringBuilder();
-                foreach(byte b in m_IDC)
+                // Without an IDC (IMEI-only, time-only or bare ACCOUNT) the string is empty.
+                foreach(byte b in m_IDC ?? new byte[0])
                 {
                     sb.AppendFormat("{0:X2}", b);
                 }
@@ -359,7 +360,7 @@ namespace QuariRo.CML.Common
         }
 
         /// <summary>
-        /// Item order on the wire is ACCNUM, TYPE, TIME, HWVERSION, SWVERSION, BUFSIZE, IMEI, IDC.
+        /// Item order on the wire is ACCNUM, TYPE, TIME, HWVERSION, SWVERSION, BUFSIZE, IMEI, IDC, CSN.
         /// Zero-valued fields are left out entirely.
         /// </summary>
         public byte[] ToByteArray()
@@ -431,6 +432,14 @@ namespace QuariRo.CML.Common
                 resultArray.AddRange(CMLLengthProcessor.ProcessLengthForSending(temp.Length));
                 resultArray.AddRange(temp);
                 
+            }
+
+            if (m_CSN > 0)
+            {
+                resultArray.Add((byte)CMLAccountAndAckTag.CSN);
+                temp = CMLByteConverter.GetBytes(m_CSN);
+                resultArray.AddRange(CMLLengthProcessor.ProcessLengthForSending(temp.Length));
+                resultArray.AddRange(temp);
             }
 
             // The body length is inserted before the packet type, so it covers only the items.

@@ -21,6 +21,7 @@ namespace QuariRo.CML.Common
             PartNumber = partNum;
             ArmDisarm = arm;
             Code = code;
+            HasParam = true;
         }
 
         /// <summary>
@@ -31,8 +32,7 @@ namespace QuariRo.CML.Common
         public CMLCmd_MOBILE_APP_ARM_DISARM_CODE(uint eventNumber, uint code)
         {
             EventNumber = eventNumber;
-            // HasParam is set only here, so requests built with the other constructor report
-            // false.
+            // A reply carries no parameters; the request constructor sets HasParam.
             HasParam = false;
 
             ResultCode = (byte)code;

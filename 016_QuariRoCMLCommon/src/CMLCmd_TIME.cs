@@ -116,6 +116,7 @@ namespace QuariRo.CML.Common
             // Default used when neither a 0x01 nor a 0x02 field is present, so a request parsed
             // without data holds the receiver's local time.
             cml_time data = cml_time.FromDateTime(DateTime.Now, false);
+            bool hasData = false;
 
             while (cycleControl < input.Length)
             {
@@ -129,6 +130,7 @@ namespace QuariRo.CML.Common
                 else if (input[cycleControl] == 0x01 || input[cycleControl] == 0x02)
                 {
                     data = cml_time.FromByteArray(CMLByteProcessor.ExtractBytes(input, cycleControl, ref fieldLength));
+                    hasData = true;
                     cycleControl += fieldLength;
                 }
                 else if (input[cycleControl] == 0x03)
@@ -145,9 +147,10 @@ namespace QuariRo.CML.Common
                 }
             }
 
-            // Without a type field the result is a reply, and any time value read is dropped.
-            if (commandType == CMLCommandType.NoCommandType)
-                return new CMLCmd_TIME(result);
+            // Without a type field the result is a reply that keeps the time value read, if any;
+            // one without a result either is a bare time value, as ToByteArray writes it.
+            if (commandType == CMLCommandType.NoCommandType && result != CMLCommandResult.NoResult)
+                return hasData ? new CMLCmd_TIME(result, data) : new CMLCmd_TIME(result);
             // Как только из массива получен временной сигнал - заполняем
             // поле значения на приемочной стороне
             return new CMLCmd_TIME(commandType, data);
@@ -165,9 +168,8 @@ namespace QuariRo.CML.Common
             // Поле типа команды
             if (m_commandType != CMLCommandType.NoCommandType)
             {
-                // The type byte is widened to Int16, so its field length is the width
-                // CMLByteConverter gives for Int16, not 1, which differs from the single value
-                // byte FromByteArray reads.
+                // The type byte is widened to Int16, but CMLByteConverter drops the zero high
+                // byte, so the field is the single value byte FromByteArray reads.
                 tmp = CMLByteConverter.GetBytes((Int16)((byte)m_commandType));
                 buffer.Add((byte)CMLCommandFields.CMD_TYPE_TAG);
                 buffer.AddRange(CMLLengthProcessor.ProcessLengthForSending(tmp.Length));

@@ -22,7 +22,7 @@ namespace QuariRo.CML.Common
                 HighestByte = (byte)(length / 256);
                 LowerByte = (byte)(length - (HighestByte * 256));
                 HighestByte = (byte)((HighestByte << 1) + ((LowerByte >> 7 == 1) ? 1 : 0));
-                LowerByte = (byte)(LowerByte + 128);
+                LowerByte = (byte)(LowerByte | 128);
                 return new byte[2] { (byte)LowerByte, (byte)HighestByte };
             }
             return new byte[1] { (byte)length };

@@ -363,7 +363,7 @@ namespace QuariRo.CML.Common
                         throw new EVNACKException(eventNum, input[i]);
                     }
                 }
-                if (eventNum >= 0)
+                if (eventNum > 0)
                 {
                     try
                     {

@@ -63,6 +63,39 @@ namespace QuariRo.Tests.Cml
 		}
 
 		[Fact]
+		public void Account_WithImeiAndCsn_KeepsTheCsn_AndHasAnEmptyIdc()
+		{
+			var got = ACCOUNT.FromByteArray(Body(new ACCOUNT(1001, 777, 0, 65541, 3, 256, "356938035643809").ToByteArray()), false);
+
+			Assert.Equal(777u, got.CSN);
+			Assert.Equal("356938035643809", got.IMEI);
+			Assert.Equal("", got.IDCAsString);
+		}
+
+		[Fact]
+		public void LongLength_WithTheLowByteAbove127_ReadsBack()
+		{
+			var frame = new byte[] { 0x0F }.Concat(CMLLengthProcessor.ProcessLengthForSending(200)).Concat(new byte[200]).ToArray();
+			int start = 0, length = 0;
+
+			CMLByteProcessor.GetDataStartAndLength(frame, ref start, ref length);
+
+			Assert.Equal(3, start);
+			Assert.Equal(200, length);
+		}
+
+		[Fact]
+		public void PanelEvack_ForTime_KeepsTheResultAndTheTimeValue()
+		{
+			var reply = new EVACK(5, CMLEventTag.COMMAND, new CMLCmd_TIME(CMLCommandResult.OK, new cml_time(0x6B203379)));
+
+			var evack = EVACK.FromByteArray(Body(reply.ToByteArray()), false);
+
+			Assert.Equal(CMLCommandResult.OK, evack.Command.CommandResult);
+			Assert.Equal(0x6B203379u, Assert.IsType<cml_time>(evack.Command.GetValue()).Seconds);
+		}
+
+		[Fact]
 		public void PanelEvent_DocumentedFrame_DecodesAndEncodesBack()
 		{
 			var frame = Bytes("46 17 01 02 2C 01 08 01 00 09 02 30 11 0A 01 01 0B 01 03 0C 04 00 00 00 5F FD");
