@@ -131,6 +131,10 @@ namespace QuariRo.LLR8000.Common
 		{
 			lock (BufferLock)
 			{
+				// Data that came while this waited for the lock restarted the timer or left the
+				// buffer empty; then there is nothing to time out.
+				if (BufferTimer.Enabled || String.IsNullOrEmpty(BufferData))
+					return;
 				// This only fires if less than 28 characters have sat in the buffer for 500 ms
 				// with no new data.
 				FlushBuffer(@"Buffer cleared by timeout");

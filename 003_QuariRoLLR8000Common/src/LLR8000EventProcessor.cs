@@ -61,7 +61,7 @@ namespace QuariRo.LLR8000.Common
 
 			//Finding the event type type
 			if ((role = CodeTable[model.EventCode]) == null)
-				throw new LLR8000Exception(SystemEventEnum.ZZYX, $@"Event code matching {model.EventCode} not found", uint.Parse(model.EventCode));
+				throw new LLR8000Exception(SystemEventEnum.ZZYX, $@"Event code matching {model.EventCode} not found", uint.TryParse(model.EventCode, out parseResult) ? parseResult : 0);
 
 			EvMan?.AddEvent(Config, role, model.ObjectNumber, 0, model.ZoneNumber, dateTime);
 		}

@@ -84,10 +84,11 @@ namespace QuariRo.LLR8000.Network
                 if (Listener == null) return;
 
                 LLR8000Client myClient = null;
+                TcpClient newClient = null;
                 try
                 {
                     //Conferma la connessione del client
-                    TcpClient newClient = Listener.EndAcceptTcpClient(ar);
+                    newClient = Listener.EndAcceptTcpClient(ar);
                     // The client starts reading in its own constructor and is not kept by the
                     // server.
                     myClient = new LLR8000Client(newClient, Logger, Processor);
@@ -104,6 +105,8 @@ namespace QuariRo.LLR8000.Network
                         myClient?.Dispose();
                         myClient = null;
                     }
+                    // A client whose wrapper failed is closed here, as nothing else holds it.
+                    newClient?.Close();
                 }
                 finally
                 {

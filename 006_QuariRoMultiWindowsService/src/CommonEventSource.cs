@@ -42,14 +42,15 @@ namespace QuariRo.Multi.WindowsService
             // database read and for the port or server to open.
             TryConnect();
             // Enabled here means the first attempt failed, because TryConnect restarts the timer
-            // only in its catch. The event posted then depends on the transport type.
-            if (ReconnectTimer.Enabled)
+            // only in its catch; a missing row disposed the timer. A COM or TCP source that failed
+            // posts EventSourceStoped.
+            if (ReconnectTimer?.Enabled == true)
             {
                 if (Config.TransportProtocol is Rs232TransportProtocolConfiguration)
                     EvMan?.AddEvent(SystemEventEnum.EventSourceStoped.ToString(),
                         Config.InternalNumber, DateTime.Now, 0, 0);
                 else if (Config.TransportProtocol is TcpIpTransportProtocolConfiguration)
-                    EvMan?.AddEvent(SystemEventEnum.ConnectionRestored.ToString(),
+                    EvMan?.AddEvent(SystemEventEnum.EventSourceStoped.ToString(),
                         Config.InternalNumber, DateTime.Now, 0, 0);
             }
         }

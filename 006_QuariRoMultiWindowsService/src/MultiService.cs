@@ -36,9 +36,10 @@ namespace QuariRo.Multi.WindowsService
             }
             catch (Exception e)
             {
-                // Errors are logged and not rethrown, so the service still reports Running when
+                // Errors are logged and rethrown, so the service does not report Running when
                 // startup fails.
                 Logger.Error(e, "OnStart");
+                throw;
             }
         }
 

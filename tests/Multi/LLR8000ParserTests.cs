@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using QuariRo.Common.EventSources;
 using QuariRo.Common.EventSources.DB;
 using QuariRo.Common.EvMan;
@@ -23,6 +24,8 @@ namespace QuariRo.Tests.Multi
 			public readonly List<string> Messages = new List<string>();
 
 			public Stream(LLR8000EventProcessor processor, AndromedaLogger logger) : base(processor, logger) { }
+
+			public object Lock => BufferLock;
 
 			protected override void OnProcessedMessage(string message)
 			{
@@ -95,6 +98,24 @@ namespace QuariRo.Tests.Multi
 			_stream.ProcessData("0012001");
 
 			Assert.StartsWith("5001 18009100ZZWK000000", _evMan.Next("ZZWK"));
+		}
+
+		[Fact]
+		public void DataArrivingWhileTheTimeoutWaitsForTheLock_IsKept()
+		{
+			_stream.ProcessData("0012001");
+			lock (_stream.Lock)
+			{
+				// the 500 ms timeout fires and waits here while the rest and a new record's start arrive
+				Thread.Sleep(800);
+				_stream.ProcessData("055000000000000000000" + "0012");
+			}
+			Thread.Sleep(100);
+			_stream.ProcessData("019055000000000000000000");
+
+			Assert.NotNull(_evMan.Next("5034 18001012E130000001"));
+			Assert.NotNull(_evMan.Next("5034 18001012R130000003"));
+			Assert.DoesNotContain(_evMan.Seen, f => f.Contains("ZZWK"));
 		}
 
 		[Theory]

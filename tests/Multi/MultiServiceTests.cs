@@ -9,6 +9,8 @@ using System.Text;
 using System.Threading;
 using QuariRo.Common.AndromedaConfig;
 using QuariRo.Common.EventSources;
+using QuariRo.Common.EvMan;
+using QuariRo.Common.Logging;
 using QuariRo.Multi.WindowsService;
 using QuariRo.Stubs.SqlServer;
 using QuariRo.Tests.Cml;
@@ -70,6 +72,41 @@ namespace QuariRo.Tests.Multi
 		{
 			Assert.True(SpinWait.SpinUntil(() => _f.EvMan.Seen.Any(f => f.StartsWith("5001 18009002EventSourceStarted000000")), 15000));
 			Assert.True(SpinWait.SpinUntil(() => _f.EvMan.Seen.Any(f => f.StartsWith("5001 18009003EventSourceStoped000000")), 5000));
+		}
+
+		[Fact]
+		public void Start_WithoutTheDatabase_Fails()
+		{
+			var ini = AndromedaIniFile.Instance.GetIniFile();
+			var db = AndromedaIniFile.Instance.GetDBConnectionString();
+			var service = new MultiService();
+			ini.IniWriteValue("DB", "ConnectionString", "Data Source=127.0.0.1," + A28StandIn.FreePort() + ";Connect Timeout=1;Initial Catalog=A28;User ID=sa;Password=a28");
+			try
+			{
+				Assert.Throws<TargetInvocationException>(() => A28StandIn.Run(service, "OnStart"));
+			}
+			finally
+			{
+				ini.IniWriteValue("DB", "ConnectionString", db);
+				A28StandIn.Run(service, "OnStop");
+			}
+		}
+
+		[Fact]
+		public void TcpSourceWhosePortIsTaken_ReportsStopped()
+		{
+			// the service's own source already listens on the row's port
+			var logger = new AndromedaLogger("MultiServiceTests");
+			var sender = new EvManSender("127.0.0.1", _f.EvMan.Port, logger, 200, 100);
+			try
+			{
+				using (new CommonEventSource(EventSourceDBWorker.GetCommonEventSourceConfigs().First(c => c.InternalNumber == 9002), sender, logger))
+					Assert.NotNull(_f.EvMan.Next("5001 18009002EventSourceStoped000000"));
+			}
+			finally
+			{
+				sender.Stop();
+			}
 		}
 
 		[Fact]
