@@ -118,7 +118,8 @@ namespace QuariRo.Neman.Network
                     try
                     {
                         var device = this.m_clients[i];
-                        if (!device.Client.Connected)
+                        // A TcpClient closed before its stream was taken has no socket left.
+                        if (device.Client.Client == null || !device.Client.Connected)
                         {
                             this.m_clients.Remove(device);
                             continue;
@@ -158,9 +159,9 @@ namespace QuariRo.Neman.Network
             Monitor.Enter(this.m_clients);
             try
             {
-                // Matches by RemoteEndPoint value. Once a socket has been closed, reading this can
-                // throw and end the whole search.
-                var device = this.m_clients.FirstOrDefault(d => Equals(d.Client.Client.RemoteEndPoint, endpoint));
+                // Matches by RemoteEndPoint value among connected sockets; reading it from a closed
+                // socket throws and would end the whole search.
+                var device = this.m_clients.FirstOrDefault(d => d.Client.Client != null && d.Client.Client.Connected && Equals(d.Client.Client.RemoteEndPoint, endpoint));
                 if (device == null)
                 {
                     return;
@@ -198,7 +199,7 @@ namespace QuariRo.Neman.Network
             {
                 // Only sockets still connected count. Any exception while checking means the
                 // connection is treated as absent.
-                return this.m_clients.Where(dev => dev.Client.Connected).Any(
+                return this.m_clients.Where(dev => dev.Client.Client != null && dev.Client.Connected).Any(
                     dev => Equals(dev.Client.Client.RemoteEndPoint, endpoint));
             }
             catch
@@ -402,7 +403,7 @@ namespace QuariRo.Neman.Network
                     try
                     {
                         // If the client has already been closed, this returns before Close, but
-                        // the finally block still raises Closed.
+                        // the finally block still takes it out of the list and raises Closed.
                         if (!client.Connected)
                         {
                             return;
@@ -411,6 +412,10 @@ namespace QuariRo.Neman.Network
                     }
                     finally
                     {
+                        lock (this.m_clients)
+                        {
+                            this.m_clients.Remove(device);
+                        }
                         this.OnNetworkEvent(new NetworkEventEventArgs(NetworkEventType.Closed));
                     }
 

@@ -213,13 +213,11 @@ namespace QuariRo.Neman.WindowsService
                                 logger.Error("Интерфейс {0} больше не доступен", config.Host);
                                 invalidAddress = true;
                             }
-                            else
-                            {
-                                // True only when no other config with a different EventSourceId
-                                // uses the same Host and Port. Disabled configs count too, and a
-                                // repeated row with the same EventSourceId does not.
-                                duplicateAddress = configs.Count(w => w.Host == config.Host && w.Port == config.Port && w.EventSourceId != config.EventSourceId) == 0;
-                            }
+
+                            // True only when no other config with a different EventSourceId
+                            // uses the same Host and Port. Disabled configs count too, and a
+                            // repeated row with the same EventSourceId does not.
+                            duplicateAddress = configs.Count(w => w.Host == config.Host && w.Port == config.Port && w.EventSourceId != config.EventSourceId) == 0;
 
                             if (invalidAddress)
                             {

@@ -96,11 +96,13 @@ namespace QuariRo.Neman.WindowsService
 
                 foreach (NemanEventSourceConfig config in configs)
                 {
-                    if (config.Enabled)
+                    // A retry skips the listeners that an earlier attempt already started.
+                    if (config.Enabled && !EventSources.Any(s => s.Config.EventSourceId == config.EventSourceId))
                     {
                         if (!hostList.Contains(config.Host) && config.Host != "0.0.0.0") { Logger.Error("Interface {0} is not available", config.Host); config.Host = "0.0.0.0"; }
                         NemanEventSource es = new NemanEventSource(config, ConnectionControl, this.EvMan);
-                        es.Server.Start();
+                        try { es.Server.Start(); }
+                        catch { es.Dispose(); throw; }
                         EventSources.Add(es);
                     }
                 }
@@ -108,7 +110,7 @@ namespace QuariRo.Neman.WindowsService
             catch
             {
                 // Any failure, including one while starting a listener partway through the list,
-                // schedules another full attempt.
+                // schedules another attempt for the listeners not yet started.
                 Wait30SecAndRestart();
             }
         }

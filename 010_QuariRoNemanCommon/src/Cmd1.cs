@@ -27,8 +27,9 @@ namespace QuariRo.Neman.Common
             try
             {
                 // Enum.Parse accepts either a member name or a numeric string, so "01" yields
-                // READ_ID.
-                return (Cmd1Type)Enum.Parse(typeof(Cmd1Type), commCode);
+                // READ_ID; it also takes numbers no member has, so those are checked.
+                var commandType = (Cmd1Type)Enum.Parse(typeof(Cmd1Type), commCode);
+                return Enum.IsDefined(typeof(Cmd1Type), commandType) ? commandType : Cmd1Type.UNKNOWN;
             }
             catch
             {

@@ -35,9 +35,9 @@ namespace QuariRo.Neman.Common
                 int.Parse(
                     string.Format("{0}{1}", source.Substring(2, 2), source.Substring(0, 2)),
                     NumberStyles.HexNumber),
-                int.Parse(source.Substring(3, 2), NumberStyles.HexNumber),
+                int.Parse(source.Substring(4, 2), NumberStyles.HexNumber),
                 int.Parse(source.Substring(6, 2), NumberStyles.HexNumber),
-                int.Parse(source.Substring(7, 2), NumberStyles.HexNumber));
+                int.Parse(source.Substring(8, 2), NumberStyles.HexNumber));
 
             return result;
         }

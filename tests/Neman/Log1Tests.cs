@@ -5,7 +5,8 @@ using Xunit;
 namespace QuariRo.Tests.Neman
 {
 	/// <summary>
-	/// LOG1 bodies (010 Log1): the code to Contact ID mapping and the parser's branches.
+	/// LOG1 bodies (010 Log1): the code to Contact ID mapping and the parser's branches; the
+	/// command code and READ_ID reply (Cmd1, ReadId).
 	/// </summary>
 	public class Log1Tests
 	{
@@ -48,6 +49,20 @@ namespace QuariRo.Tests.Neman
 		public void Parse_TooShortOrTooFewFields_Throws(string body)
 		{
 			Assert.Throws<Exception>(() => Log1.Parse(body));
+		}
+
+		[Theory]
+		[InlineData("(01)", Cmd1Type.READ_ID)]
+		[InlineData("(05)", Cmd1Type.UNKNOWN)]
+		public void Cmd1_GetCommandType_GivesUnknownForAnUndefinedCode(string message, Cmd1Type type)
+		{
+			Assert.Equal(type, Cmd1.GetCommandType(message));
+		}
+
+		[Fact]
+		public void ReadId_Parse_ReadsEachByteAtItsOffset()
+		{
+			Assert.Equal("ReadId SerNum:4660 Revision:5 Family:7 Upgrade:9", ReadId.Parse("(01)(34)(12)(05)(07)(09)").ToString());
 		}
 
 		[Fact]

@@ -9,6 +9,7 @@ using System.ServiceProcess;
 using System.Text;
 using System.Threading;
 using QuariRo.Common.AndromedaConfig;
+using QuariRo.Neman.Network;
 using QuariRo.Neman.WindowsService;
 using QuariRo.Stubs.SqlServer;
 using QuariRo.Tests.Cml;
@@ -119,6 +120,57 @@ namespace QuariRo.Tests.Neman
 				Assert.Single(_f.EvMan.Seen, f => f.Contains("18002205ZZWE"));
 			}
 			Assert.NotNull(_f.EvMan.Next("5001 18002205ZZWF000000", 15));
+		}
+
+		[Fact]
+		public void SourceOnAHostNoLongerLocal_ListensOnAllInterfacesInstead()
+		{
+			var db = A28StandIn.Start().Database;
+			var port = A28StandIn.FreePort();
+			var service = new NemanEventSourceWindowsService();
+			Row row;
+			object saved;
+			lock (db)
+			{
+				row = db["EventSource"].Where("Name", "Neman devices").First();
+				saved = row["Params"];
+				row["Params"] = "InternalNumber=9001;CommChannelNum=1;ObjNumShift=0;Host=192.0.2.1;Port=" + port + ";ChannelType=5;ServerId=0000001;ReconnectFilterInterval=3";
+			}
+			try
+			{
+				A28StandIn.Run(service, "OnStart");
+				using (new TcpClient("127.0.0.1", port)) { }
+			}
+			finally
+			{
+				lock (db)
+					row["Params"] = saved;
+				A28StandIn.Run(service, "OnStop");
+			}
+		}
+
+		[Fact]
+		public void CloseConnection_AfterAnotherDeviceLeft_ClosesTheLiveOne()
+		{
+			var port = A28StandIn.FreePort();
+			var server = new NemanServer("127.0.0.1", port, 1, 0);
+			server.Start();
+			try
+			{
+				new TcpClient("127.0.0.1", port).Close();
+				Thread.Sleep(300);
+				using (var device = new TcpClient("127.0.0.1", port))
+				{
+					Thread.Sleep(300);
+					server.CloseConnection((IPEndPoint)device.Client.LocalEndPoint);
+					device.ReceiveTimeout = 5000;
+					Assert.Equal(0, device.GetStream().Read(new byte[1], 0, 1));
+				}
+			}
+			finally
+			{
+				server.Stop();
+			}
 		}
 
 		[Fact]
