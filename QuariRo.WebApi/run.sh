@@ -1,7 +1,7 @@
 #!/bin/sh
 # Starts the Web API: nginx on 127.0.0.1:<port> (default 8015) in front of fastcgi-mono-server4 on
 # 127.0.0.1:<fastcgi port> (default 9015), serving this folder (Global.asax, Web.config, bin/).
-# Build first: dotnet build 015_QuariRoWebApi/QuariRo.WebApi.csproj. Stop with Ctrl-C.
+# Build first: dotnet build QuariRo.WebApi/QuariRo.WebApi.csproj. Stop with Ctrl-C.
 set -e
 PORT=${1:-8015}
 FCGI=${2:-9015}
