@@ -8,7 +8,7 @@ using Xunit;
 namespace QuariRo.Tests
 {
 	/// <summary>
-	/// Event-source storage (011 EventSourceDBWorker) through the A28 stand-in.
+	/// Event-source storage (QuariRo.Common.EventSources EventSourceDBWorker) through the A28 stand-in.
 	/// </summary>
 	public class EventSourceStorageTests
 	{

@@ -6,7 +6,7 @@ using QuariRo.Neman.WindowsService.Installer;
 namespace QuariRo.Neman.WindowsService
 {
     /// <summary>
-    /// Entry point, as in 001 and 006: -install/-i, -uninstall/-u, -console/-c; anything else runs
+    /// Entry point, as in QuariRo.CML.WindowsService and QuariRo.Multi.WindowsService: -install/-i, -uninstall/-u, -console/-c; anything else runs
     /// as a service (interactively when started from a console).
     /// </summary>
     static class Program

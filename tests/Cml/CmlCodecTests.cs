@@ -15,7 +15,7 @@ using Xunit;
 namespace QuariRo.Tests.Cml
 {
 	/// <summary>
-	/// CML messages (016) through the RC4 link (012), with the frames of shared/notes/services.md §2.4.
+	/// CML messages (QuariRo.CML.Common) through the RC4 link (QuariRo.CML.Network), with the frames of shared/notes/services.md §2.4.
 	/// </summary>
 	public class CmlCodecTests
 	{
@@ -147,7 +147,7 @@ namespace QuariRo.Tests.Cml
 		}
 
 		/// <summary>
-		/// 012's server: nonce handshake, the panel's message decrypted, the reply sent back to the
+		/// QuariRo.CML.Network's server: nonce handshake, the panel's message decrypted, the reply sent back to the
 		/// endpoint the data came from and readable by the panel.
 		/// </summary>
 		[Fact]
@@ -222,7 +222,7 @@ namespace QuariRo.Tests.Cml
 		}
 
 		/// <summary>
-		/// 012's client: each message of one read, the server's close, and a second connect after Disconnect.
+		/// QuariRo.CML.Network's client: each message of one read, the server's close, and a second connect after Disconnect.
 		/// </summary>
 		[Fact]
 		public void CmlClientDevice_SplitsARead_SeesTheClose_AndConnectsAgain()

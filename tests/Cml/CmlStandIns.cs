@@ -1,5 +1,5 @@
 // Test helpers for the CML tests: an event manager and a CML panel, both inside the test process.
-// The panel speaks the service's link: nonce handshake, RC4 both ways (012), frames of the 016 codec.
+// The panel speaks the service's link: nonce handshake, RC4 both ways (QuariRo.CML.Network), frames of the QuariRo.CML.Common codec.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

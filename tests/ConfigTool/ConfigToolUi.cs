@@ -1,4 +1,4 @@
-// Test helper for the config tool (013): runs its forms on one UI thread (a display is needed:
+// Test helper for the config tool (QuariRo.Common.WindowsServiceConfig): runs its forms on one UI thread (a display is needed:
 // xvfb-run), answers the message boxes they show and records their texts, and reaches the
 // forms' private controls and handlers the way the Designer wires them.
 using System;

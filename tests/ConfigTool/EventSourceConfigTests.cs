@@ -8,7 +8,7 @@ using Xunit;
 namespace QuariRo.Tests.ConfigTool
 {
 	/// <summary>
-	/// 011's conflict check, and each config type stored (ToString into Params) and read back
+	/// QuariRo.Common.EventSources's conflict check, and each config type stored (ToString into Params) and read back
 	/// (CreateFromDB, or the LINQ row for a universal source) through the A28 stand-in.
 	/// </summary>
 	public class EventSourceConfigTests

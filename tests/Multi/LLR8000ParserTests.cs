@@ -13,7 +13,7 @@ using Xunit;
 namespace QuariRo.Tests.Multi
 {
 	/// <summary>
-	/// The LLR8000 record parser (003 BaseLLR8000Stream, LLR8000EventProcessor) of a source with
+	/// The LLR8000 record parser (QuariRo.LLR8000.Common BaseLLR8000Stream, LLR8000EventProcessor) of a source with
 	/// InternalNumber 9100, channel 3, Ethernet and an object shift of 1000; its events go to a
 	/// test event manager.
 	/// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace QuariRo.Tests.Neman
 {
 	/// <summary>
-	/// LOG1 bodies (010 Log1): the code to Contact ID mapping and the parser's branches; the
+	/// LOG1 bodies (QuariRo.Neman.Common Log1): the code to Contact ID mapping and the parser's branches; the
 	/// command code and READ_ID reply (Cmd1, ReadId).
 	/// </summary>
 	public class Log1Tests

@@ -189,7 +189,7 @@ namespace QuariRo.Tests.Neman
 		}
 
 		/// <summary>
-		/// The service's EvManMessenger (014) on its own, against an event manager that answers when
+		/// The service's EvManMessenger (QuariRo.Common) on its own, against an event manager that answers when
 		/// the test says: resend every 1 s, reconnect after 5 s.
 		/// </summary>
 		private static EvManMessenger Messenger(string host, int port, int reconnect = 5000)

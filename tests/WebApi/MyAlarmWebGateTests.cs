@@ -13,7 +13,7 @@ using Xunit;
 namespace QuariRo.Tests.WebApi
 {
 	/// <summary>
-	/// MyAlarm access jobs (PUT api/MyAlarm): MyAlarmController, WebGateHelper and 009's
+	/// MyAlarm access jobs (PUT api/MyAlarm): MyAlarmController, WebGateHelper and QuariRo.WebApi.WebGate's
 	/// WebGateClient against the WebGate and A28 stand-ins. Each test adds its own customer to
 	/// site 1001 of a28.data, with no MyAlarm fields yet (as the customer routes create one).
 	/// </summary>

@@ -22,7 +22,7 @@ namespace QuariRo.Tests.WebApi
 
 		private static readonly Lazy<Database> database = new Lazy<Database>(() =>
 		{
-			// Under Mono the first System.Web call that reaches HttpRuntime (HttpUtility in 009's
+			// Under Mono the first System.Web call that reaches HttpRuntime (HttpUtility in QuariRo.WebApi.WebGate's
 			// WebGateHttpContent and in the gateway stand-in) swaps, in a second AppDomain such as
 			// xunit's, this configuration for an empty web one. Let it happen here, then put the
 			// tests' configuration back.

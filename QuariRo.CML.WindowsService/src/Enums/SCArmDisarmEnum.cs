@@ -2,7 +2,7 @@ namespace QuariRo.CML.WindowsService.Enums
 {
     /// <summary>
     /// Result byte of an arm/disarm command in the panel's EVACK. The numbers are the device codes
-    /// the Web API reads from the same queue (015 PartDao.ArmDisarm: 0 done, 2 already armed or
+    /// the Web API reads from the same queue (QuariRo.WebApi PartDao.ArmDisarm: 0 done, 2 already armed or
     /// disarmed, 3 remote arming/disarming forbidden, 4 arming refused, 5 incorrect code).
     /// </summary>
     public enum SCArmDisarmEnum

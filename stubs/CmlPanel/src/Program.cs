@@ -1,7 +1,7 @@
 // Stand-in for a CML alarm panel (e.g. a NordGSM transmitter): connects to the CML service, does the
 // RC4 nonce handshake, logs in with ACCOUNT, sends panel events and PINGs, and answers the commands
-// and settings the service sends. Messages are built and read with the project's own codec (016) and
-// RC4 (012 Cryptography).
+// and settings the service sends. Messages are built and read with the project's own codec (QuariRo.CML.Common) and
+// RC4 (QuariRo.CML.Network Cryptography).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

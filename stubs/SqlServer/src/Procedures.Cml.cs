@@ -1,4 +1,4 @@
-// Stand-in for the A28 SQL Server database: the stored procedures the CML service (001 DBWorker)
+// Stand-in for the A28 SQL Server database: the stored procedures the CML service (QuariRo.CML.WindowsService DBWorker)
 // calls, on the tables Object, ObjPart, ObjectDevice and CMLCommand of a28.data.
 // The service sends object numbers as the panel's account digits read as hex (account 1001 ->
 // 0x1001), which is the hex text Object.ObjectNumber holds ("1001", "1A2F").

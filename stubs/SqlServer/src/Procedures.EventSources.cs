@@ -1,5 +1,5 @@
 // Stand-in for the A28 SQL Server database: the stored procedures on dbo.EventSource
-// that 011 EventSourceDBWorker calls. Each procedure is a static method named as in the database.
+// that QuariRo.Common.EventSources EventSourceDBWorker calls. Each procedure is a static method named as in the database.
 using System;
 using System.Collections.Generic;
 using System.Linq;

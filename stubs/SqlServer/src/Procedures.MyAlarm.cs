@@ -1,5 +1,5 @@
 // Stand-in for the A28 SQL Server database: the stored procedures on the MyAlarm fields of the site
-// customers (table ObjCustomer) that 015 MyAlarmDao calls for the MyAlarm access jobs.
+// customers (table ObjCustomer) that QuariRo.WebApi MyAlarmDao calls for the MyAlarm access jobs.
 using System;
 using System.Collections.Generic;
 using System.Linq;

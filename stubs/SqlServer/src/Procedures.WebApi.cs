@@ -1,4 +1,4 @@
-// Stand-in for the A28 SQL Server database: the stored procedures the Web API (015) calls, on the
+// Stand-in for the A28 SQL Server database: the stored procedures the Web API (QuariRo.WebApi) calls, on the
 // tables Object, ObjPart, ObjZone, ObjCustomer, ObjExtField, CMLCommand, EventClass, UserAction,
 // MyAlarmEventClass, MyAlarmUserAction, ReceivedEvent, Alarm, AlarmAction, ObjScheduleInterval and
 // CheckPanic of a28.data (the customers' MyAlarm access: Procedures.MyAlarm.cs).

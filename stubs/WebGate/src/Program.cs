@@ -1,6 +1,6 @@
-// Stand-in for the MyAlarm cloud gateway (WebGate) that 009's WebGateClient calls:
+// Stand-in for the MyAlarm cloud gateway (WebGate) that QuariRo.WebApi.WebGate's WebGateClient calls:
 // HTTPS on 127.0.0.1 (certificate from make-cert.sh), POST /json/myalarm.<op>?<query> with an
-// empty body, answered in the JSON that 009's responses parse. It keeps the linked users per
+// empty body, answered in the JSON that QuariRo.WebApi.WebGate's responses parse. It keeps the linked users per
 // object number in memory.
 using System;
 using System.Collections.Generic;
