@@ -866,9 +866,9 @@ namespace QuariRo.Common.WindowsServiceConfig
             }
         }
 
-        private void ShowCreateForm(EventSourceType sourceTypeName)
+        private void ShowCreateForm(EventSourceType eventSourceType)
         {
-            ShowConfigForm(false, sourceTypeName);
+            ShowConfigForm(false, eventSourceType);
         }
 
         private void ShowEditForm()
