@@ -149,7 +149,7 @@ namespace QuariRo.Common.EventSources
             var commChannelNumber = (uint)1;
             var objNumShift = (uint)0;
 
-            var serverId = 0;
+            var serverId = DEFAULT_SERVER_ID;
             var reconnectFilterInterval = DEFAULT_RECONNECT_FILTER_INTERVAL;
 
             // Pairs are split on ';' and then on '='. Keys match case-insensitively, unknown keys
