@@ -54,20 +54,17 @@ namespace QuariRo.WebApi.WebGate
 
 			string resp = await response.Content.ReadAsStringAsync();
 			response.Dispose();
-			TResponse r = new JavaScriptSerializer().Deserialize<TResponse>(resp);
-			return r;
+			return new JavaScriptSerializer().Deserialize<TResponse>(resp);
 		}
 
 		public TResponse Send<TResponse>(IRequest data) where TResponse : IResponse
 		{
 			// Task.Run runs the call without the caller's synchronization context, so blocking on
 			// Result cannot deadlock on it; failures arrive wrapped in AggregateException.
-			TResponse response = Task.Run(() =>
+			return Task.Run(() =>
 			{
 				return this.SendAsync<TResponse>(data);
 			}).Result;
-
-			return response;
 		}
 
 		public async Task<HttpResponseMessage> SendAsync(IRequest data)
@@ -101,12 +98,10 @@ namespace QuariRo.WebApi.WebGate
 
 		public HttpResponseMessage Send(IRequest data)
 		{
-			HttpResponseMessage result = Task.Run(() =>
+			return Task.Run(() =>
 			{
 				return SendAsync(data);
 			}).Result;
-
-			return result;
 		}
 
 		#region IDisposable implementation
