@@ -16,7 +16,7 @@ namespace QuariRo.WebApi.DataAccess
         public async Task<CheckPanicStartResult> CheckPanicStart(string objectGUID, int? checkInterval,
             bool? stopOnEvent, string userName)
         {
-            var checkPanicGUID = await ScApiCheckPanicStart(objectGUID, checkInterval, stopOnEvent, userName,
+            var resultCheckPanic = await ScApiCheckPanicStart(objectGUID, checkInterval, stopOnEvent, userName,
                 (_checkPanicGUID, returnValue, errorMessage) =>
                 {
                     int result = 0;
@@ -61,7 +61,6 @@ namespace QuariRo.WebApi.DataAccess
                     }
                 });
 
-            var resultCheckPanic = checkPanicGUID;
             var checkPanicId = resultCheckPanic?.CheckPanicId;
 
             if (String.IsNullOrEmpty(checkPanicId))
