@@ -25,8 +25,7 @@ namespace QuariRo.WebApi.Controllers
         {
             // A missing filter body is replaced with an empty filter; paging values are passed on
             // as given.
-            var _filterData = filterData ?? new EventFilterData();
-            return await _dao.GetNumberedEventList(id, _filterData, startFrom, pageSize); 
+            return await _dao.GetNumberedEventList(id, filterData ?? new EventFilterData(), startFrom, pageSize);
         }
     }
 }

@@ -199,9 +199,7 @@ namespace QuariRo.WebApi.DataAccess
 
                 await cmd.ExecuteNonQueryAsync();
 
-                var result = generateResponse(checkPanicGUID, returnValue, errorMessage);
-
-                return result;
+                return generateResponse(checkPanicGUID, returnValue, errorMessage);
             }
 
         }

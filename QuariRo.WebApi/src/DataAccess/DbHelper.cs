@@ -274,8 +274,7 @@ namespace QuariRo.WebApi.DataAccess
             if (fld == null || fld == DBNull.Value || (fld is string s && s.Trim() == ""))
                 return null;
 
-            var i = Convert.ToInt32(fld);
-            return i;
+            return Convert.ToInt32(fld);
         }
 
         public static decimal? GetNullableDecimal(this SqlDataReader r, int index)
@@ -284,8 +283,7 @@ namespace QuariRo.WebApi.DataAccess
             if (fld == null || fld == DBNull.Value)
                 return null;
 
-            var i = Convert.ToDecimal(fld);
-            return i;
+            return Convert.ToDecimal(fld);
         }
 
         public static DateTime? GetNullableDateTime(this SqlDataReader r, int index)
@@ -305,8 +303,7 @@ namespace QuariRo.WebApi.DataAccess
             if (fld == null || fld == DBNull.Value)
                 return null;
 
-            var i = Convert.ToBoolean(fld);
-            return i;
+            return Convert.ToBoolean(fld);
         }
 
         public static string GetNullableString(this SqlDataReader r, int index)

@@ -21,8 +21,7 @@ namespace QuariRo.WebApi.DataAccess
             using (var helper = new SqlCommandHelper(CommandType.StoredProcedure, "ScApiGetEventClassList", Log, emptyIsNotFound: false))
             {
                 helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
-                var result = await helper.GetList((cols, r) => new EventClassModel(cols, r));
-                return result;
+                return await helper.GetList((cols, r) => new EventClassModel(cols, r));
             }
         }
     }

@@ -25,8 +25,7 @@ namespace QuariRo.WebApi.DataAccess
             {
                 helper.Command.AddParameterWithValue("@ObjCustGUID", SqlDbType.UniqueIdentifier, custId);
                 helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
-                var result = await helper.GetSingle((cols, r) => new MyAlarmUserModel(cols, r));
-                return result;
+                return await helper.GetSingle((cols, r) => new MyAlarmUserModel(cols, r));
             }
         }
 
@@ -63,8 +62,7 @@ namespace QuariRo.WebApi.DataAccess
                 helper.Command.AddIdParameterWithValue("@ObjectGUID", siteId);
                 helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
 
-                var result = await helper.GetList((cols, r) => new MyAlarmUserModel(cols, r));
-                return result;
+                return await helper.GetList((cols, r) => new MyAlarmUserModel(cols, r));
             }
         }
 
@@ -79,8 +77,7 @@ namespace QuariRo.WebApi.DataAccess
                 helper.Command.AddParameterWithValue("@MyAlarmPhone", SqlDbType.NVarChar, phone);
                 helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
 
-                var result = await helper.GetList((cols, r) => new MyAlarmUserObjectModel(cols, r));
-                return result;
+                return await helper.GetList((cols, r) => new MyAlarmUserObjectModel(cols, r));
             }
         }
         /// <summary>
@@ -94,8 +91,7 @@ namespace QuariRo.WebApi.DataAccess
                 helper.Command.AddIdParameterWithValue("@ObjectGUID", siteId);
                 helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
 
-                var result = await helper.GetList((cols, r) => new EventClassModel(cols, r));
-                return result;
+                return await helper.GetList((cols, r) => new EventClassModel(cols, r));
             }
         }
         /// <summary>
@@ -109,8 +105,7 @@ namespace QuariRo.WebApi.DataAccess
                 helper.Command.AddIdParameterWithValue("@ObjectGUID", siteId);
                 helper.Parameters.Add(DbHelper.CreateUserNameParameter(userName));
 
-                var result = await helper.GetList((cols, r) => new UserActionModel(cols, r));
-                return result;
+                return await helper.GetList((cols, r) => new UserActionModel(cols, r));
             }
         }
 
