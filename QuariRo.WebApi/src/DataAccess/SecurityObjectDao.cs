@@ -127,19 +127,19 @@ namespace QuariRo.WebApi.DataAccess
                     case 0:
                         return;
                     case 1:
-                        throw new ScApiValidationException("Invalid command format", 3);
+                        throw new ScApiValidationException("Invalid command format", (int)UserActionErrors.IncorrectPartAtr);
                     case 2:
-                        throw new ScApiValidationException("The partition is already armed/disarmed", 4);
+                        throw new ScApiValidationException("The partition is already armed/disarmed", (int)UserActionErrors.IncorrectPartStatus);
                     case 3:
-                        throw new ScApiValidationException("Remote arming/disarming forbidden", 5);
+                        throw new ScApiValidationException("Remote arming/disarming forbidden", (int)UserActionErrors.ZoneIsRequired);
                     case 4:
-                        throw new ScApiValidationException("Refusal of arming", 6);
+                        throw new ScApiValidationException("Refusal of arming", (int)UserActionErrors.ArmMaySaveFail);
                     case 5:
-                        throw new ScApiValidationException("Incorrect code", 7);
+                        throw new ScApiValidationException("Incorrect code", (int)UserActionErrors.NotPrivileges);
                     case 6:
-                        throw new ScApiValidationException("The partition with number does not exist", 8);
+                        throw new ScApiValidationException("The partition with number does not exist", (int)UserActionErrors.PartitionsNotFound);
                     case 7:
-                        throw new ScApiValidationException("The site has more than a one partition", 9);
+                        throw new ScApiValidationException("The site has more than a one partition", (int)UserActionErrors.UnknownPartNumber);
                 }
             }
 
