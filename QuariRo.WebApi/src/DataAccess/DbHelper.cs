@@ -329,11 +329,11 @@ namespace QuariRo.WebApi.DataAccess
                     cmd.Parameters.AddWithValue("@ParamName", paramName ?? "");
                     try
                     {
-                        var gsv = await cmd.ExecuteScalarAsync();
+                        var paramValue = await cmd.ExecuteScalarAsync();
                         
                         // A NULL or missing scalar makes ToString throw, and that exception
                         // becomes a BadRequestException below.
-                        return isDecode ? Utils.Codecs.XXDecode(gsv.ToString()) : gsv.ToString();
+                        return isDecode ? Utils.Codecs.XXDecode(paramValue.ToString()) : paramValue.ToString();
                     }
                     catch (Exception ex)
                     {
