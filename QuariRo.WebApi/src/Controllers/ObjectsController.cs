@@ -65,8 +65,8 @@ namespace QuariRo.WebApi.Controllers
             //адрес нужен для проставления в заголовок Location у результата
             var url = Url.Route("DefaultApi", new { url = "objects", id = id });
             //Вернем также ObjectNumber объекта, чтобы клиент его мог отобразить для пользователя
-            var data2 = await _dao.GetSingle(id, userName);
-            var ret = new EntityCreatedInfo(id, url, data2.AccountNumber.ToString());
+            var createdObject = await _dao.GetSingle(id, userName);
+            var ret = new EntityCreatedInfo(id, url, createdObject.AccountNumber.ToString());
             return Created(url, ret);
         }
 
