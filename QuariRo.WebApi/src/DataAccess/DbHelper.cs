@@ -114,11 +114,11 @@ namespace QuariRo.WebApi.DataAccess
 
             if (!string.IsNullOrEmpty(value))
             {
-                Guid ix;
-                if (!Guid.TryParse(value, out ix))
+                Guid guid;
+                if (!Guid.TryParse(value, out guid))
                     throw new IdFormatException(prmName, value);
 
-                prm.Value = ix;
+                prm.Value = guid;
             }
             else
                 prm.Value = DBNull.Value;
@@ -155,11 +155,11 @@ namespace QuariRo.WebApi.DataAccess
 
             if (!string.IsNullOrEmpty(value))
             {
-                int ix;
-                if (!int.TryParse(value, out ix))
+                int number;
+                if (!int.TryParse(value, out number))
                     throw new IdFormatException(prmName, value);
 
-                prm.Value = ix;
+                prm.Value = number;
             }
             else
                 prm.Value = DBNull.Value;
