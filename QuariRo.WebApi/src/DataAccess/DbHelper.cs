@@ -114,11 +114,11 @@ namespace QuariRo.WebApi.DataAccess
 
             if (!string.IsNullOrEmpty(value))
             {
-                Guid ix;
-                if (!Guid.TryParse(value, out ix))
+                Guid guid;
+                if (!Guid.TryParse(value, out guid))
                     throw new IdFormatException(prmName, value);
 
-                prm.Value = ix;
+                prm.Value = guid;
             }
             else
                 prm.Value = DBNull.Value;
@@ -155,11 +155,11 @@ namespace QuariRo.WebApi.DataAccess
 
             if (!string.IsNullOrEmpty(value))
             {
-                int ix;
-                if (!int.TryParse(value, out ix))
+                int number;
+                if (!int.TryParse(value, out number))
                     throw new IdFormatException(prmName, value);
 
-                prm.Value = ix;
+                prm.Value = number;
             }
             else
                 prm.Value = DBNull.Value;
@@ -274,8 +274,7 @@ namespace QuariRo.WebApi.DataAccess
             if (fld == null || fld == DBNull.Value || (fld is string s && s.Trim() == ""))
                 return null;
 
-            var i = Convert.ToInt32(fld);
-            return i;
+            return Convert.ToInt32(fld);
         }
 
         public static decimal? GetNullableDecimal(this SqlDataReader r, int index)
@@ -284,8 +283,7 @@ namespace QuariRo.WebApi.DataAccess
             if (fld == null || fld == DBNull.Value)
                 return null;
 
-            var i = Convert.ToDecimal(fld);
-            return i;
+            return Convert.ToDecimal(fld);
         }
 
         public static DateTime? GetNullableDateTime(this SqlDataReader r, int index)
@@ -305,8 +303,7 @@ namespace QuariRo.WebApi.DataAccess
             if (fld == null || fld == DBNull.Value)
                 return null;
 
-            var i = Convert.ToBoolean(fld);
-            return i;
+            return Convert.ToBoolean(fld);
         }
 
         public static string GetNullableString(this SqlDataReader r, int index)
@@ -332,11 +329,11 @@ namespace QuariRo.WebApi.DataAccess
                     cmd.Parameters.AddWithValue("@ParamName", paramName ?? "");
                     try
                     {
-                        var gsv = await cmd.ExecuteScalarAsync();
+                        var paramValue = await cmd.ExecuteScalarAsync();
                         
                         // A NULL or missing scalar makes ToString throw, and that exception
                         // becomes a BadRequestException below.
-                        return isDecode ? Utils.Codecs.XXDecode(gsv.ToString()) : gsv.ToString();
+                        return isDecode ? Utils.Codecs.XXDecode(paramValue.ToString()) : paramValue.ToString();
                     }
                     catch (Exception ex)
                     {
