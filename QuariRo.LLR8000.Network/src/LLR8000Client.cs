@@ -21,7 +21,7 @@ namespace QuariRo.LLR8000.Network
         /// Each read asks for at most 28 bytes, the size of one event message, but a read may
         /// return fewer.
         /// </summary>
-        private volatile byte[] ReceivedData = new byte[28];
+        private volatile byte[] ReceivedData = new byte[MESSAGE_LENGTH];
 
         #endregion Private Properties
 
@@ -76,7 +76,7 @@ namespace QuariRo.LLR8000.Network
                 try
                 {
                     // Alloca nuovamente il buffer per i nuovi dati
-                    ReceivedData = new byte[28];
+                    ReceivedData = new byte[MESSAGE_LENGTH];
                     // Mi rimetto in ascolto per nuovi dati
                     NStream.BeginRead(ReceivedData, 0, ReceivedData.Length, OnRead, null);
                 }
