@@ -87,10 +87,10 @@ namespace QuariRo.Neman.Network
                 int iClient = 0;
                 // Takes a snapshot first, because ConnectedDevices walks the server list by index
                 // without holding its lock.
-                var l = this.m_server.ConnectedDevices.ToList();
-                for (; iClient < l.Count; iClient++)
+                var connectedEndpoints = this.m_server.ConnectedDevices.ToList();
+                for (; iClient < connectedEndpoints.Count; iClient++)
                 {
-                    var client = l[iClient];
+                    var client = connectedEndpoints[iClient];
                     // Devices.Contains(IPEndPoint) compares endpoints, so a client already known
                     // is not added twice.
                     if (client != null && !this.Devices.Contains(client))
