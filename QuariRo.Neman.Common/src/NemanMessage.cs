@@ -93,10 +93,10 @@ namespace QuariRo.Neman.Common
             }
 
             // A TYPE field shorter than four characters throws here, before the enum lookup.
-            var typeathendData = messageParams[2].Substring(0, 4);
+            var typeName = messageParams[2].Substring(0, 4);
             try
             {
-                var type = (NemanMessageType)Enum.Parse(typeof(NemanMessageType), typeathendData, true);
+                var type = (NemanMessageType)Enum.Parse(typeof(NemanMessageType), typeName, true);
                 // Everything after the four-letter type, brackets included, is kept as
                 // ReceivedData.
                 return new NemanMessage(destId, srcId, type, messageParams[2].Length > 4 ? messageParams[2].Substring(4) : string.Empty);
