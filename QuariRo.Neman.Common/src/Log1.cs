@@ -230,8 +230,7 @@ namespace QuariRo.Neman.Common
             // Field order on the wire is rank, event code, Arg1, Arg2; int.Parse throws
             // FormatException on non-numeric fields, and the enum cast accepts any number without
             // validation.
-            var result = new Log1((Log1Msg)int.Parse(args[1]), uint.Parse(args[0]), int.Parse(args[2]), int.Parse(args[3]));
-            return result;
+            return new Log1((Log1Msg)int.Parse(args[1]), uint.Parse(args[0]), int.Parse(args[2]), int.Parse(args[3]));
         }
 
         public override string ToString()

@@ -31,15 +31,13 @@ namespace QuariRo.Neman.Common
 
             // Serial number is two hex bytes sent low byte first: "3412..." swaps to "1234", which
             // is 4660.
-            var result = new ReadId(
+            return new ReadId(
                 int.Parse(
                     string.Format("{0}{1}", source.Substring(2, 2), source.Substring(0, 2)),
                     NumberStyles.HexNumber),
                 int.Parse(source.Substring(4, 2), NumberStyles.HexNumber),
                 int.Parse(source.Substring(6, 2), NumberStyles.HexNumber),
                 int.Parse(source.Substring(8, 2), NumberStyles.HexNumber));
-
-            return result;
         }
 
         public override string ToString()
