@@ -204,7 +204,7 @@ namespace QuariRo.Neman.WindowsService
 
                     foreach (NemanEventSourceConfig config in configs)
                     {
-                        bool invalidAddress = false, duplicateAddress = false;
+                        bool invalidAddress = false, uniqueAddress = false;
 
                         if (config.Enabled)
                         {
@@ -217,14 +217,14 @@ namespace QuariRo.Neman.WindowsService
                             // True only when no other config with a different EventSourceId
                             // uses the same Host and Port. Disabled configs count too, and a
                             // repeated row with the same EventSourceId does not.
-                            duplicateAddress = configs.Count(w => w.Host == config.Host && w.Port == config.Port && w.EventSourceId != config.EventSourceId) == 0;
+                            uniqueAddress = configs.Count(w => w.Host == config.Host && w.Port == config.Port && w.EventSourceId != config.EventSourceId) == 0;
 
                             if (invalidAddress)
                             {
                                 logger.Error("Запуск сервера на 0.0.0.0:{1} вместо {0}:{1}", config.Host, config.Port);
                             }
                             
-                            if (duplicateAddress)
+                            if (uniqueAddress)
                             {
                                 m_servers.Add(invalidAddress
                                               ? new NemanEventSource(new NemanEventSourceConfig("0.0.0.0", config.Port, config.InternalNumber, config.ChannelNum, config.ObjectNumberShift, config.Enabled, config.Name, config.Description, config.ServerId, config.ReconnectFilterInterval))
