@@ -92,12 +92,12 @@ namespace QuariRo.CML.Network
                 {
                     using (var sha1 = new SHA1Managed())
                     {
-                        var utf8 = Encoding.ASCII;
+                        var ascii = Encoding.ASCII;
                         var utf16 = Encoding.Unicode;
-                        byte[] encodedBytes = Encoding.Convert(utf16, utf8, utf16.GetBytes(masterKey));
+                        byte[] encodedBytes = Encoding.Convert(utf16, ascii, utf16.GetBytes(masterKey));
 
-                        char[] asciiChars = new char[utf8.GetCharCount(encodedBytes, 0, encodedBytes.Length)];
-                        utf8.GetChars(encodedBytes, 0, encodedBytes.Length, asciiChars, 0);
+                        char[] asciiChars = new char[ascii.GetCharCount(encodedBytes, 0, encodedBytes.Length)];
+                        ascii.GetChars(encodedBytes, 0, encodedBytes.Length, asciiChars, 0);
                         masterKey = new string(asciiChars);
                         m_masterKey = sha1.ComputeHash(encodedBytes);
                     }
