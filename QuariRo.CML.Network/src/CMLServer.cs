@@ -329,7 +329,7 @@ namespace QuariRo.CML.Network
                     try
                     {
                         var output = dev.Encrypt(data);
-                        var bb = dev.Sock.Send(output, output.Length, SocketFlags.None);
+                        dev.Sock.Send(output, output.Length, SocketFlags.None);
                         return;
                     }
                     catch (Exception ex)
@@ -483,8 +483,7 @@ namespace QuariRo.CML.Network
                     Monitor.Exit(m_devices);
                 }
 
-                var tmp = cmlDev.GetNonce();
-                sockClient.Send(tmp);
+                sockClient.Send(cmlDev.GetNonce());
                 if (NetworkEvent != null)
                     NetworkEvent(this, new NetworkEventEventArgs(NetworkEventType.ConnectedToDevice, cmlDev.Sock.RemoteEndPoint));
             }
@@ -604,8 +603,7 @@ namespace QuariRo.CML.Network
         {
             try
             {
-                var a = device.Sock;
-                if (a.Connected)
+                if (device.Sock.Connected)
                 {
                     Thread.Sleep(1);
                     // Коллбэк будет вызван при получении любых данных сокетом
