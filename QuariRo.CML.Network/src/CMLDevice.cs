@@ -130,12 +130,12 @@ namespace QuariRo.CML.Network
 
                         if ((Sock != null) && (Sock.Connected))
                         {
-                            int cot = Sock.Available;
+                            int available = Sock.Available;
 
-                            if (cot > 0)
+                            if (available > 0)
                             {
                                 // остаток, не вошедший в буфер, - продолжение тех же данных
-                                var buffer = new byte[cot];
+                                var buffer = new byte[available];
                                 notProcessed.AddRange(m_decrypter.Decode(buffer.Take(Sock.Receive(buffer)).ToArray()));
                             }
                         }
