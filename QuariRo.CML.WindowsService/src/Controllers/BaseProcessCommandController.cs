@@ -79,7 +79,7 @@ namespace QuariRo.CML.WindowsService.Controllers
         protected void SendSystemEvent(CommandSystemEventEnum eventCode)
         {
             // Client connection number + Shift
-            uint objectNumber = (uint)(this.Device.ACCNUM + this.Server.Config.ObjectNumberShift);
+            uint objectNumber = this.Device.ACCNUM + this.Server.Config.ObjectNumberShift;
             
             // The event time is the local time of processing, not a time sent by the panel.
             this.Service.SendObjectSysEventToEventManager(eventCode.ToString(), objectNumber, DateTime.Now);
@@ -88,7 +88,7 @@ namespace QuariRo.CML.WindowsService.Controllers
         protected void SendEvent(CommandSystemEventEnum eventCode, uint partNumber)
         {
             // Client connection number + Shift
-            uint objectNumber = (uint)(this.Device.ACCNUM + this.Server.Config.ObjectNumberShift);
+            uint objectNumber = this.Device.ACCNUM + this.Server.Config.ObjectNumberShift;
             
             this.Service.SendToEventManager(objectNumber, eventCode.ToString(), partNumber, 0, DateTime.Now, this.Server.Config);
         }
