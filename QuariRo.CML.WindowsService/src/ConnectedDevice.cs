@@ -279,7 +279,7 @@ namespace QuariRo.CML.WindowsService
                 processedBytes += tagAndLength.Length;
 
                 // A single 253 byte right after a message is skipped as a separator.
-                if (processedBytes < inputAfterByteStaff.Length && inputAfterByteStaff[processedBytes] == 253)
+                if (processedBytes < inputAfterByteStaff.Length && inputAfterByteStaff[processedBytes] == ByteStaffing.END)
                 {
                     processedBytes++;
                 }
