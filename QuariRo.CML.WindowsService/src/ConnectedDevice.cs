@@ -271,12 +271,12 @@ namespace QuariRo.CML.WindowsService
 
             // Messages are taken one after another from the start; a message that does not fit
             // stops the loop and the rest of the bytes are dropped.
-            var tagAndLength = GetCMLMessageFromStart(inputAfterByteStaff);
-            while (tagAndLength != null)
+            var message = GetCMLMessageFromStart(inputAfterByteStaff);
+            while (message != null)
             {
-                outputList.Add(tagAndLength);
+                outputList.Add(message);
                 
-                processedBytes += tagAndLength.Length;
+                processedBytes += message.Length;
 
                 // A single 253 byte right after a message is skipped as a separator.
                 if (processedBytes < inputAfterByteStaff.Length && inputAfterByteStaff[processedBytes] == ByteStaffing.END)
@@ -296,7 +296,7 @@ namespace QuariRo.CML.WindowsService
                 byte[] inputAfterest = new byte[inputAfterByteStaff.Length - processedBytes];
                 Array.Copy(inputAfterByteStaff, processedBytes, inputAfterest, 0, delta);
 
-                tagAndLength = GetCMLMessageFromStart(inputAfterest);
+                message = GetCMLMessageFromStart(inputAfterest);
             }
 
             return outputList;
