@@ -498,8 +498,7 @@ namespace QuariRo.CML.WindowsService
         /// <param name="datetime">Время, сообщенное в событии</param>
         private static DateTime ChangeTimeByEventCode(string eventCode, DateTime datetime)
         {
-            var subst = eventCode.ToUpper();
-            if (subst == "E470")
+            if (eventCode.ToUpper() == "E470")
             {
                 return datetime.AddSeconds(-1);
             }
