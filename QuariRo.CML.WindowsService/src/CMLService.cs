@@ -107,7 +107,7 @@ namespace QuariRo.CML.WindowsService
         #region Timers
 
         private Timer m_checkSocketsTimer = null;
-        private Timer m_tmrWait5Minutes = null;
+        private Timer m_tmrWaitAndRestart = null;
         private Timer m_checkConnectedDevicesTimer = null;
         private Timer m_SendCMLCommandTimer = null;
 
@@ -1147,38 +1147,38 @@ namespace QuariRo.CML.WindowsService
                 }
                 else
                 {
-                    Wait5MinutesAndRestart();
+                    WaitAndRestart();
                 }
             }
             catch
             {
-                Wait5MinutesAndRestart();
+                WaitAndRestart();
             }
         }
 
-        private void Wait5MinutesAndRestart()
+        private void WaitAndRestart()
         {
-            logger.Warning("Wait5MinutesAndRestart: Нет источников событий, {0}", AndromedaIniFile.Instance.GetIniFile().Path);
+            logger.Warning("WaitAndRestart: Нет источников событий, {0}", AndromedaIniFile.Instance.GetIniFile().Path);
 
-            m_tmrWait5Minutes = new Timer(30 * 1000);
-            m_tmrWait5Minutes.Elapsed += delegate
+            m_tmrWaitAndRestart = new Timer(30 * 1000);
+            m_tmrWaitAndRestart.Elapsed += delegate
             {
-                m_tmrWait5Minutes.Stop();
-                m_tmrWait5Minutes = null;
+                m_tmrWaitAndRestart.Stop();
+                m_tmrWaitAndRestart = null;
                 CreateCMLServers();
             };
-            m_tmrWait5Minutes.Start();
+            m_tmrWaitAndRestart.Start();
         }
 
         protected override void OnStop()
         {
             try
             {
-                if (m_tmrWait5Minutes != null)
+                if (m_tmrWaitAndRestart != null)
                 {
-                    m_tmrWait5Minutes.Stop();
-                    m_tmrWait5Minutes.Dispose();
-                    m_tmrWait5Minutes = null;
+                    m_tmrWaitAndRestart.Stop();
+                    m_tmrWaitAndRestart.Dispose();
+                    m_tmrWaitAndRestart = null;
                 }
                 if (m_checkSocketsTimer != null)
                 {

@@ -42,7 +42,7 @@ namespace QuariRo.Neman.WindowsService
         private EvManMessenger m_evManMessenger;
         private System.Timers.Timer m_reconnectTimer;
         private System.Timers.Timer m_checkSocketsTimer;
-        private System.Timers.Timer m_tmrWait5Minutes;
+        private System.Timers.Timer m_tmrWaitAndRestart;
         
         /// <summary>
         /// Read from timer threads and network callbacks while OnStart and OnStop change it, hence
@@ -86,11 +86,11 @@ namespace QuariRo.Neman.WindowsService
             {
                 // Timers are stopped first so that the retry, socket check and expiry handlers
                 // stop firing before the messenger and servers are torn down.
-                if (m_tmrWait5Minutes != null)
+                if (m_tmrWaitAndRestart != null)
                 {
-                    m_tmrWait5Minutes.Stop();
-                    m_tmrWait5Minutes.Dispose();
-                    m_tmrWait5Minutes = null;
+                    m_tmrWaitAndRestart.Stop();
+                    m_tmrWaitAndRestart.Dispose();
+                    m_tmrWaitAndRestart = null;
                 }
 
                 if (m_checkSocketsTimer != null)
@@ -258,13 +258,13 @@ namespace QuariRo.Neman.WindowsService
                 {
                     // Only a null result schedules a retry. An empty list goes through the branch
                     // above, so the service runs with no servers and no retry.
-                    Wait5MinutesAndRestart();
+                    WaitAndRestart();
                 }
             }
             catch
             {
                 // Any failure while reading configs or starting servers also schedules a retry.
-                Wait5MinutesAndRestart();
+                WaitAndRestart();
             }
         }
 
@@ -507,23 +507,23 @@ namespace QuariRo.Neman.WindowsService
             }
         }
 
-        private void Wait5MinutesAndRestart()
+        private void WaitAndRestart()
         {
             logger.Error(AndromedaIniFile.Instance.GetIniFile().Path);
             logger.Error("Нет источников событий.");
             // 30 * 1000 ms makes the single retry fire after 30 s.
-            m_tmrWait5Minutes = new System.Timers.Timer(30 * 1000);
-            m_tmrWait5Minutes.Elapsed += (sender, evt) =>
+            m_tmrWaitAndRestart = new System.Timers.Timer(30 * 1000);
+            m_tmrWaitAndRestart.Elapsed += (sender, evt) =>
                                        {
                                            // The timer auto-resets, so it must be stopped here or
                                            // CreateServers would run again every 30 s. It is
                                            // cleared before CreateServers, which may set a new
                                            // one.
-                                           m_tmrWait5Minutes.Stop();
-                                           m_tmrWait5Minutes = null;
+                                           m_tmrWaitAndRestart.Stop();
+                                           m_tmrWaitAndRestart = null;
                                            CreateServers();
                                        };
-            m_tmrWait5Minutes.Start();
+            m_tmrWaitAndRestart.Start();
         }
 
         private void CreateEvManMessenger()

@@ -54,7 +54,7 @@ namespace QuariRo.Neman.WindowsService
             {
                 // Drops a pending retry so it cannot start listeners after the service has
                 // stopped.
-                if (m_tmrWait5Minutes != null) { m_tmrWait5Minutes.Dispose(); m_tmrWait5Minutes = null; }
+                if (m_tmrWaitAndRestart != null) { m_tmrWaitAndRestart.Dispose(); m_tmrWaitAndRestart = null; }
                 // This has its own try so that a failure to stop the sender still lets the
                 // listeners below be disposed.
                 try { if (EvMan != null) EvMan.Stop(false); }
@@ -120,16 +120,16 @@ namespace QuariRo.Neman.WindowsService
             Logger.Error(AndromedaIniFile.Instance.GetIniFile().Path);
             Logger.Error("There are no event sources");
             // 30000 ms gives the 30-second retry delay.
-            m_tmrWait5Minutes = new System.Timers.Timer(30000);
-            m_tmrWait5Minutes.Elapsed += new ElapsedEventHandler((object e, ElapsedEventArgs r) =>
+            m_tmrWaitAndRestart = new System.Timers.Timer(30000);
+            m_tmrWaitAndRestart.Elapsed += new ElapsedEventHandler((object e, ElapsedEventArgs r) =>
             {
                 // System.Timers.Timer repeats by default, so it is stopped first. This makes each
                 // elapsed event run exactly one retry.
-                m_tmrWait5Minutes.Stop();
-                m_tmrWait5Minutes = null;
+                m_tmrWaitAndRestart.Stop();
+                m_tmrWaitAndRestart = null;
                 CreateEventSources();
             });
-            m_tmrWait5Minutes.Start();
+            m_tmrWaitAndRestart.Start();
         }
 
         private void CreateEvManMessenger()
@@ -173,7 +173,7 @@ namespace QuariRo.Neman.WindowsService
             base.Dispose(disposing);
         }
 
-        private System.Timers.Timer m_tmrWait5Minutes;
+        private System.Timers.Timer m_tmrWaitAndRestart;
 
         private void InitializeComponent()
         {
