@@ -92,22 +92,22 @@ namespace QuariRo.CML.Common
             for (int i = 0; i < 4; i++)
             {
                 if (i < input.Length)
-                    millisArray[i] = input[i];
+                    secondsArray[i] = input[i];
             }
 
             if (input.Length <= 4)
             {
-                return new cml_time(BitConverter.ToUInt32(millisArray, 0));
+                return new cml_time(BitConverter.ToUInt32(secondsArray, 0));
             }
             else
             {
                 // Bytes 4 and 5 become the milliseconds, and anything beyond them is ignored. A
                 // 6-byte input therefore round-trips with ToByteArray.
-                for (int i = 4; i < input.Length && i - 4 < secondsArray.Length; i++)
+                for (int i = 4; i < input.Length && i - 4 < millisArray.Length; i++)
                 {
-                    secondsArray[i - 4] = input[i];
+                    millisArray[i - 4] = input[i];
                 }
-                return new cml_time(BitConverter.ToUInt32(millisArray, 0), BitConverter.ToUInt16(secondsArray, 0));
+                return new cml_time(BitConverter.ToUInt32(secondsArray, 0), BitConverter.ToUInt16(millisArray, 0));
             }
         }
         /// <summary>
