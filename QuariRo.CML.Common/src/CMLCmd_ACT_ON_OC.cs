@@ -153,7 +153,7 @@ namespace QuariRo.CML.Common
             // Escaping runs before the END byte is appended, so the closing 0xFD is the only raw
             // END in the frame.
             list2.AddRange(ByteStaffing.ProcessForSending(list1.ToArray()));
-            list2.Add((byte)0xFD);
+            list2.Add(ByteStaffing.END);
 
             return list2.ToArray();
         }

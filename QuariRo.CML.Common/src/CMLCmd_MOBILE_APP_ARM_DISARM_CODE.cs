@@ -111,7 +111,7 @@ namespace QuariRo.CML.Common
 
             List<byte> list2 = new List<byte>();
             list2.AddRange(ByteStaffing.ProcessForSending(list1.ToArray()));
-            list2.Add(0xFD);
+            list2.Add(ByteStaffing.END);
 
             return list2.ToArray();
         }

@@ -53,7 +53,7 @@ namespace QuariRo.CML.Common
             settingsBytes.Insert(0, (byte)CMLEventTag.SETTING);
             List<byte> msg = new List<byte>();
             msg.AddRange(ByteStaffing.ProcessForSending(settingsBytes.ToArray()));
-            msg.Add(0xFD);
+            msg.Add(ByteStaffing.END);
             return msg.ToArray();
         }
     }

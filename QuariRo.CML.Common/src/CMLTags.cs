@@ -161,7 +161,7 @@ namespace QuariRo.CML.Common
             List<byte> msg = new List<byte>();
             // Stuffing runs before 0xFD is appended so the terminator itself is never escaped.
             msg.AddRange(ByteStaffing.ProcessForSending(res.ToArray()));
-            msg.Add(0xFD);
+            msg.Add(ByteStaffing.END);
             return msg.ToArray();
         }
 
@@ -445,7 +445,7 @@ namespace QuariRo.CML.Common
 
             List<byte> msg = new List<byte>();
             msg.AddRange(ByteStaffing.ProcessForSending(payload.ToArray()));
-            msg.Add(0xFD);
+            msg.Add(ByteStaffing.END);
             return msg.ToArray();
         }
 
