@@ -137,7 +137,7 @@ namespace QuariRo.CML.Common
             // The command body length is measured here, after both inner fields are in, and is
             // followed by the command tag 71.
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 71);
+            list1.Insert(0, (byte)CMLCommand.ACT_ON_OC);
 
             // Номер события
             var numBytes  = CMLByteConverter.GetBytes(EventNumber);
@@ -147,7 +147,7 @@ namespace QuariRo.CML.Common
 
             // Длина команды
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 0x0F);
+            list1.Insert(0, (byte)CMLEventTag.COMMAND);
 
             List<byte> list2 = new List<byte>();
             // Escaping runs before the END byte is appended, so the closing 0xFD is the only raw

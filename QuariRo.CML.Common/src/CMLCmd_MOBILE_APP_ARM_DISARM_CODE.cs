@@ -97,7 +97,7 @@ namespace QuariRo.CML.Common
             list1.Insert(0, 0x00);
 
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 67);
+            list1.Insert(0, (byte)CMLCommand.MOBILE_APP_ARM_DISARM_CODE);
 
             // Номер события
             var numBytes = CMLByteConverter.GetBytes(EventNumber);
@@ -107,7 +107,7 @@ namespace QuariRo.CML.Common
 
             // Длина команды
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, (byte)0x0F);
+            list1.Insert(0, (byte)CMLEventTag.COMMAND);
 
             List<byte> list2 = new List<byte>();
             list2.AddRange(ByteStaffing.ProcessForSending(list1.ToArray()));

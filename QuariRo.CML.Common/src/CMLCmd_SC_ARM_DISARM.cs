@@ -142,7 +142,7 @@ namespace QuariRo.CML.Common
             list1.Insert(0, 0x00);
 
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 60);
+            list1.Insert(0, (byte)CMLCommand.SC_ARM_DISARM);
 
             // Номер события
             var numBytes = CMLByteConverter.GetBytes(EventNumber);
@@ -151,7 +151,7 @@ namespace QuariRo.CML.Common
             list1.Insert(0, EVNUM_TAG);
             // Длина команды
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 0x0F);
+            list1.Insert(0, (byte)CMLEventTag.COMMAND);
 
             List<byte> list2 = new List<byte>();
             list2.AddRange(ByteStaffing.ProcessForSending(list1.ToArray()));
