@@ -143,7 +143,7 @@ namespace QuariRo.CML.Common
             var numBytes  = CMLByteConverter.GetBytes(EventNumber);
             list1.InsertRange(0, numBytes);
             list1.Insert(0, (byte)numBytes.Length);
-            list1.Insert(0, 0x01);
+            list1.Insert(0, (byte)CMLEventItem.EVENT_NUM);
 
             // Длина команды
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));

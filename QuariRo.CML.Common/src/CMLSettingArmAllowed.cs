@@ -46,7 +46,7 @@ namespace QuariRo.CML.Common
             settingsBytes.InsertRange(0, evNumBytes);
             // A raw length byte is enough here because the event number is at most 4 bytes.
             settingsBytes.Insert(0, (byte)evNumBytes.Length);
-            settingsBytes.Insert(0, 0x01); // номер события
+            settingsBytes.Insert(0, (byte)CMLEventItem.EVENT_NUM); // номер события
 
 
             settingsBytes.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(settingsBytes.Count));

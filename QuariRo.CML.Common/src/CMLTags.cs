@@ -117,7 +117,7 @@ namespace QuariRo.CML.Common
             byte[] num = CMLByteConverter.GetBytes(m_eventNum);
             res.AddRange(num);
             res.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(num.Length));
-            res.Insert(0, 0x01); // номер события
+            res.Insert(0, (byte)CMLEventItem.EVENT_NUM); // номер события
 
             num = CMLByteConverter.GetBytes(m_TYPE);
             res.Add(0x08); // TYPE
@@ -194,7 +194,7 @@ namespace QuariRo.CML.Common
                 {
                     switch (input[i])
                     {
-                        case 0x01: // номер события
+                        case (byte)CMLEventItem.EVENT_NUM: // номер события
                             // ExtractBytes pads short values to 4 bytes, so a 1-byte number such
                             // as 0x05 reads as 5.
                             eventnum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, i, ref dataOffset), 0);
@@ -318,7 +318,7 @@ namespace QuariRo.CML.Common
                 {
                     // Only the first 0x01 tag is taken as the event number; a later 0x01 is
                     // treated as a command tag.
-                    if (input[i] == 0x01 && eventNum == 0)
+                    if (input[i] == (byte)CMLEventItem.EVENT_NUM && eventNum == 0)
                     {
                         eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, i, ref dataOffset), 0);
                     }
@@ -395,7 +395,7 @@ namespace QuariRo.CML.Common
             List<byte> cmdPayload = new List<byte>();
 
             byte[] evNum = CMLByteConverter.GetBytes(m_eventNum);
-            payload.Add(0x01); // номер события
+            payload.Add((byte)CMLEventItem.EVENT_NUM); // номер события
             payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
             payload.AddRange(evNum);
             evNum = m_eventTime.ToByteArray();

@@ -85,7 +85,7 @@ namespace QuariRo.CML.Common
                 int currentLength = 0; 
                 uint eventNum = 0; 
 
-                if(startIndex >= 0 && startIndex < input.Length && input[startIndex] == (byte)0x01 && eventNum == 0)
+                if(startIndex >= 0 && startIndex < input.Length && input[startIndex] == (byte)CMLEventItem.EVENT_NUM && eventNum == 0)
                 {
                     eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, startIndex, ref currentLength), 0);
                     // currentLength covers the tag, length and value, so startIndex now points at
