@@ -23,7 +23,7 @@ namespace QuariRo.CML.Common
                 LowerByte = (byte)(length - (HighestByte * 256));
                 HighestByte = (byte)((HighestByte << 1) + ((LowerByte >> 7 == 1) ? 1 : 0));
                 LowerByte = (byte)(LowerByte | 128);
-                return new byte[2] { (byte)LowerByte, (byte)HighestByte };
+                return new byte[2] { LowerByte, HighestByte };
             }
             return new byte[1] { (byte)length };
         }
