@@ -97,9 +97,7 @@ namespace QuariRo.CML.Common
         {
             // The user-number field is always 0xFF (TYPE_VALUE) and the values are cut to one
             // byte, so numbers above 255 wrap.
-            byte[] param = new List<byte>() { PART_NUM_TAG, 0x01, (byte)PartNumber, USER_NUM_TAG, 0x01, TYPE_VALUE, ARM_DISARM_TAG, 0x01, (byte)ArmDisarm }.ToArray();
-
-            return param;
+            return new List<byte>() { PART_NUM_TAG, 0x01, (byte)PartNumber, USER_NUM_TAG, 0x01, TYPE_VALUE, ARM_DISARM_TAG, 0x01, (byte)ArmDisarm }.ToArray();
         }
 
         public byte[] ValueToByteArray()
