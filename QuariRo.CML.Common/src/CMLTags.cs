@@ -394,38 +394,38 @@ namespace QuariRo.CML.Common
             List<byte> payload = new List<byte>();
             List<byte> cmdPayload = new List<byte>();
 
-            byte[] evNum = CMLByteConverter.GetBytes(m_eventNum);
+            byte[] fieldBytes = CMLByteConverter.GetBytes(m_eventNum);
             payload.Add((byte)CMLEventItem.EVENT_NUM); // номер события
-            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-            payload.AddRange(evNum);
-            evNum = m_eventTime.ToByteArray();
+            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+            payload.AddRange(fieldBytes);
+            fieldBytes = m_eventTime.ToByteArray();
             payload.Add(0x02); // время события
-            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-            payload.AddRange(evNum);
+            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+            payload.AddRange(fieldBytes);
             // The command tag is written without its own length; the length that follows covers
             // the subfield block.
-            evNum = CMLByteConverter.GetBytes((byte)m_command.CommandTag);
-            payload.AddRange(evNum);
+            fieldBytes = CMLByteConverter.GetBytes((byte)m_command.CommandTag);
+            payload.AddRange(fieldBytes);
             if (m_command.CommandType != CMLCommandType.NoCommandType)
             {
-                evNum = CMLByteConverter.GetBytes((byte)m_command.CommandType);
+                fieldBytes = CMLByteConverter.GetBytes((byte)m_command.CommandType);
                 cmdPayload.Add(0x00); // тип команды
-                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-                cmdPayload.AddRange(evNum);
+                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+                cmdPayload.AddRange(fieldBytes);
             }
             if (m_command.HasParam)
             {
-                evNum = m_command.ParamToByteArray();
+                fieldBytes = m_command.ParamToByteArray();
                 cmdPayload.Add(0x01); // параметр
-                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-                cmdPayload.AddRange(evNum);
+                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+                cmdPayload.AddRange(fieldBytes);
             }
             if (m_command.HasValue)
             {
-                evNum = m_command.ValueToByteArray();
+                fieldBytes = m_command.ValueToByteArray();
                 cmdPayload.Add(0x02); // значение
-                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-                cmdPayload.AddRange(evNum);
+                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+                cmdPayload.AddRange(fieldBytes);
             }
             if (m_command.CommandResult != CMLCommandResult.NoResult)
             {
