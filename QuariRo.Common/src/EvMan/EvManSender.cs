@@ -474,7 +474,7 @@ namespace QuariRo.Common.EvMan
       dateTime = ChangeTimeByEventCode(eventCode, dateTime);
       var evmanMessage = CreateEvent(config.ChannelNum, config.ChannelType.Index, objectNumber, eventCode, partNumber, zoneUser, dateTime);
       m_events.AddEvent(Encoding.UTF8.GetBytes(evmanMessage));
-      m_logger.Info("Ready: {0} ({1})", evmanMessage.ToString(), m_events.Count);
+      m_logger.Info("Ready: {0} ({1})", evmanMessage, m_events.Count);
     }
 
     /// <summary>
@@ -491,7 +491,7 @@ namespace QuariRo.Common.EvMan
       // config.
       var evmanMessage = CreateEvent(0, 1, objectNumber, eventCode, partNumber, zoneUser, dateTime);
       m_events.AddEvent(Encoding.UTF8.GetBytes(evmanMessage));
-      m_logger.Info("Ready: {0} ({1})", evmanMessage.ToString(), m_events.Count);
+      m_logger.Info("Ready: {0} ({1})", evmanMessage, m_events.Count);
     }
 
     /// <summary>
@@ -509,7 +509,7 @@ namespace QuariRo.Common.EvMan
     {
       var evmanMessage = CreateEvent(channelNum, channelType, objectNum, eventCode, partNumber, zoneNumber, dateTime);
       m_events.AddEvent(Encoding.UTF8.GetBytes(evmanMessage));
-      m_logger.Info("Ready: {0} ({1})", evmanMessage.ToString(), m_events.Count);
+      m_logger.Info("Ready: {0} ({1})", evmanMessage, m_events.Count);
     }
 
     /// <summary>
@@ -528,7 +528,7 @@ namespace QuariRo.Common.EvMan
       var evmanMessage = CreateEventExA(channelNum, channelType, eventCode, objectNumber, partNumber, zoneUser,
         dateTime);
       m_events.AddEvent(Encoding.UTF8.GetBytes(evmanMessage));
-      m_logger.Info("Ready: {0} ({1})", evmanMessage.ToString(), m_events.Count);
+      m_logger.Info("Ready: {0} ({1})", evmanMessage, m_events.Count);
     }
 
 
