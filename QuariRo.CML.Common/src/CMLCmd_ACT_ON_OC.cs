@@ -137,23 +137,23 @@ namespace QuariRo.CML.Common
             // The command body length is measured here, after both inner fields are in, and is
             // followed by the command tag 71.
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 71);
+            list1.Insert(0, (byte)CMLCommand.ACT_ON_OC);
 
             // Номер события
             var numBytes  = CMLByteConverter.GetBytes(EventNumber);
             list1.InsertRange(0, numBytes);
             list1.Insert(0, (byte)numBytes.Length);
-            list1.Insert(0, 0x01);
+            list1.Insert(0, (byte)CMLEventItem.EVENT_NUM);
 
             // Длина команды
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 0x0F);
+            list1.Insert(0, (byte)CMLEventTag.COMMAND);
 
             List<byte> list2 = new List<byte>();
             // Escaping runs before the END byte is appended, so the closing 0xFD is the only raw
             // END in the frame.
             list2.AddRange(ByteStaffing.ProcessForSending(list1.ToArray()));
-            list2.Add((byte)0xFD);
+            list2.Add(ByteStaffing.END);
 
             return list2.ToArray();
         }

@@ -97,9 +97,7 @@ namespace QuariRo.CML.Common
         {
             // The user-number field is always 0xFF (TYPE_VALUE) and the values are cut to one
             // byte, so numbers above 255 wrap.
-            byte[] param = new List<byte>() { PART_NUM_TAG, 0x01, (byte)PartNumber, USER_NUM_TAG, 0x01, TYPE_VALUE, ARM_DISARM_TAG, 0x01, (byte)ArmDisarm }.ToArray();
-
-            return param;
+            return new List<byte>() { PART_NUM_TAG, 0x01, (byte)PartNumber, USER_NUM_TAG, 0x01, TYPE_VALUE, ARM_DISARM_TAG, 0x01, (byte)ArmDisarm }.ToArray();
         }
 
         public byte[] ValueToByteArray()
@@ -142,7 +140,7 @@ namespace QuariRo.CML.Common
             list1.Insert(0, 0x00);
 
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 60);
+            list1.Insert(0, (byte)CMLCommand.SC_ARM_DISARM);
 
             // Номер события
             var numBytes = CMLByteConverter.GetBytes(EventNumber);
@@ -151,11 +149,11 @@ namespace QuariRo.CML.Common
             list1.Insert(0, EVNUM_TAG);
             // Длина команды
             list1.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(list1.Count));
-            list1.Insert(0, 0x0F);
+            list1.Insert(0, (byte)CMLEventTag.COMMAND);
 
             List<byte> list2 = new List<byte>();
             list2.AddRange(ByteStaffing.ProcessForSending(list1.ToArray()));
-            list2.Add(0xFD);
+            list2.Add(ByteStaffing.END);
 
             return list2.ToArray();
         }

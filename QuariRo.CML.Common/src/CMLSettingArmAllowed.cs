@@ -46,14 +46,14 @@ namespace QuariRo.CML.Common
             settingsBytes.InsertRange(0, evNumBytes);
             // A raw length byte is enough here because the event number is at most 4 bytes.
             settingsBytes.Insert(0, (byte)evNumBytes.Length);
-            settingsBytes.Insert(0, 0x01); // номер события
+            settingsBytes.Insert(0, (byte)CMLEventItem.EVENT_NUM); // номер события
 
 
             settingsBytes.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(settingsBytes.Count));
             settingsBytes.Insert(0, (byte)CMLEventTag.SETTING);
             List<byte> msg = new List<byte>();
             msg.AddRange(ByteStaffing.ProcessForSending(settingsBytes.ToArray()));
-            msg.Add(0xFD);
+            msg.Add(ByteStaffing.END);
             return msg.ToArray();
         }
     }

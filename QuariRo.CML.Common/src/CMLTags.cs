@@ -117,7 +117,7 @@ namespace QuariRo.CML.Common
             byte[] num = CMLByteConverter.GetBytes(m_eventNum);
             res.AddRange(num);
             res.InsertRange(0, CMLLengthProcessor.ProcessLengthForSending(num.Length));
-            res.Insert(0, 0x01); // номер события
+            res.Insert(0, (byte)CMLEventItem.EVENT_NUM); // номер события
 
             num = CMLByteConverter.GetBytes(m_TYPE);
             res.Add(0x08); // TYPE
@@ -161,7 +161,7 @@ namespace QuariRo.CML.Common
             List<byte> msg = new List<byte>();
             // Stuffing runs before 0xFD is appended so the terminator itself is never escaped.
             msg.AddRange(ByteStaffing.ProcessForSending(res.ToArray()));
-            msg.Add(0xFD);
+            msg.Add(ByteStaffing.END);
             return msg.ToArray();
         }
 
@@ -194,7 +194,7 @@ namespace QuariRo.CML.Common
                 {
                     switch (input[i])
                     {
-                        case 0x01: // номер события
+                        case (byte)CMLEventItem.EVENT_NUM: // номер события
                             // ExtractBytes pads short values to 4 bytes, so a 1-byte number such
                             // as 0x05 reads as 5.
                             eventnum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, i, ref dataOffset), 0);
@@ -318,7 +318,7 @@ namespace QuariRo.CML.Common
                 {
                     // Only the first 0x01 tag is taken as the event number; a later 0x01 is
                     // treated as a command tag.
-                    if (input[i] == 0x01 && eventNum == 0)
+                    if (input[i] == (byte)CMLEventItem.EVENT_NUM && eventNum == 0)
                     {
                         eventNum = BitConverter.ToUInt32(CMLByteProcessor.ExtractBytes(input, i, ref dataOffset), 0);
                     }
@@ -394,38 +394,38 @@ namespace QuariRo.CML.Common
             List<byte> payload = new List<byte>();
             List<byte> cmdPayload = new List<byte>();
 
-            byte[] evNum = CMLByteConverter.GetBytes(m_eventNum);
-            payload.Add(0x01); // номер события
-            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-            payload.AddRange(evNum);
-            evNum = m_eventTime.ToByteArray();
+            byte[] fieldBytes = CMLByteConverter.GetBytes(m_eventNum);
+            payload.Add((byte)CMLEventItem.EVENT_NUM); // номер события
+            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+            payload.AddRange(fieldBytes);
+            fieldBytes = m_eventTime.ToByteArray();
             payload.Add(0x02); // время события
-            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-            payload.AddRange(evNum);
+            payload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+            payload.AddRange(fieldBytes);
             // The command tag is written without its own length; the length that follows covers
             // the subfield block.
-            evNum = CMLByteConverter.GetBytes((byte)m_command.CommandTag);
-            payload.AddRange(evNum);
+            fieldBytes = CMLByteConverter.GetBytes((byte)m_command.CommandTag);
+            payload.AddRange(fieldBytes);
             if (m_command.CommandType != CMLCommandType.NoCommandType)
             {
-                evNum = CMLByteConverter.GetBytes((byte)m_command.CommandType);
+                fieldBytes = CMLByteConverter.GetBytes((byte)m_command.CommandType);
                 cmdPayload.Add(0x00); // тип команды
-                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-                cmdPayload.AddRange(evNum);
+                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+                cmdPayload.AddRange(fieldBytes);
             }
             if (m_command.HasParam)
             {
-                evNum = m_command.ParamToByteArray();
+                fieldBytes = m_command.ParamToByteArray();
                 cmdPayload.Add(0x01); // параметр
-                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-                cmdPayload.AddRange(evNum);
+                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+                cmdPayload.AddRange(fieldBytes);
             }
             if (m_command.HasValue)
             {
-                evNum = m_command.ValueToByteArray();
+                fieldBytes = m_command.ValueToByteArray();
                 cmdPayload.Add(0x02); // значение
-                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(evNum.Length));
-                cmdPayload.AddRange(evNum);
+                cmdPayload.AddRange(CMLLengthProcessor.ProcessLengthForSending(fieldBytes.Length));
+                cmdPayload.AddRange(fieldBytes);
             }
             if (m_command.CommandResult != CMLCommandResult.NoResult)
             {
@@ -445,7 +445,7 @@ namespace QuariRo.CML.Common
 
             List<byte> msg = new List<byte>();
             msg.AddRange(ByteStaffing.ProcessForSending(payload.ToArray()));
-            msg.Add(0xFD);
+            msg.Add(ByteStaffing.END);
             return msg.ToArray();
         }
 
